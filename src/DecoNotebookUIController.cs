@@ -1,9 +1,7 @@
 using System.Collections;
 using DG.Tweening;
-using UGUI;
 using UnityEngine;
 using UnityEngine.UI;
-using OmukuruChecklist;
 
 namespace JALTARIO
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using GamelearningTools;
 using UnityEngine.EventSystems;
 
 namespace JALTARIO

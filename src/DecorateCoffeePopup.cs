@@ -1,9 +1,7 @@
 using System.Collections;
 using DG.Tweening;
-using TT;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Networking.Types;
 using UnityEngine.UI;
 
 namespace JALTARIO

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.UI;
 using Bones2D;
 using DG.Tweening;
-using ZBSG;
 
 namespace JALTARIO
 {

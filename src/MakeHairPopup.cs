@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using DG.Tweening;
-using DG.Tweening.Plugins.Options;
 using UnityEngine.UI;
 using UnityEngine.Events;
 

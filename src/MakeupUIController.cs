@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using DG.Tweening;
-using JALMETRA;
 using JALTARIO;
 
 namespace JALTARIO

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using SGLibForLitJson;
-using SharedData;
 namespace JALTARIO
 {
     /// <summary>

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using SGLibForLitJson;
 using System.Collections.Generic;
-using SharedData;
 using DG.Tweening;
 
 namespace JALTARIO

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using SGLibForLitJson;
 using DG.Tweening;
-using SharedData;
 namespace JALTARIO
 {
     /// <summary>

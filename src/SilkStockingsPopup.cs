@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using DG.Tweening;
-using TT;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

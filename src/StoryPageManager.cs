@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using SGLibForLitJson;
 using System.Collections.Generic;
 using System;
-using SharedData;
 using DG.Tweening;
 
 namespace JALTARIO

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace Example
+{
+    /// <summary>Every scene and prefab of the game, registered once with the engine stand-in.</summary>
+    public static class Registry
+    {
+        static bool s_Done;
+
+        public static void RegisterAll()
+        {
+            if (s_Done) return;
+            s_Done = true;
+            Prefabs.Register();
+        }
+    }
+}
