@@ -1,3 +1,4 @@
+using JALTARIO;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -10,16 +11,44 @@ namespace Example
     /// </summary>
     public static class Build
     {
-        /// <summary>A root canvas covering the screen; a higher sort order lies above the others.</summary>
-        public static RectTransform Canvas(string name, int sortOrder = 0)
+        /// <summary>The scene's UI canvas, covering the screen; popups open under it.</summary>
+        public static RectTransform Canvas(string name = "UI")
+        {
+            RectTransform rt = Overlay(name, 0);
+            EngineHost.Tag(rt.gameObject, "Canvas");
+            return rt;
+        }
+
+        /// <summary>A canvas of its own over the scene's; a higher sort order lies above the others.</summary>
+        public static RectTransform Overlay(string name, int sortOrder)
         {
             var go = new GameObject(name, typeof(RectTransform));
             var rt = (RectTransform)go.transform;
             rt.sizeDelta = new Vector2(Screen.width, Screen.height);
             rt.localScale = Vector3.one * 0.01f;
-            EngineHost.Tag(go, "Canvas");
             EngineHost.SortOrder(go, sortOrder);
             return rt;
+        }
+
+        /// <summary>
+        /// A popup prefab: a full-screen root with the popup, a dark "Bg" that takes the taps
+        /// meant for the page below, and the "Container" that scales in and out.
+        /// </summary>
+        public static T Popup<T>(string name, float w = 640, float h = 900) where T : BasePopUp
+        {
+            RectTransform root = Stretch(Ui(null, name));
+            Stretch(Image(root, "Bg")).color = new Color(0, 0, 0, 0.6f);
+            T popup = root.Add<T>();
+            popup.container = Ui(root, "Container", 0, 0, w, h);
+            return popup;
+        }
+
+        /// <summary>An image with a button whose click calls the method on the target, with arg if given.</summary>
+        public static Button Button(Transform parent, string name, float x, float y, Object target, string method, object arg = null, string art = null)
+        {
+            Button button = Image(parent, name, x, y, 120, 120, art).Add<Button>();
+            Wire(button.onClick, target, method, arg);
+            return button;
         }
 
         public static RectTransform Ui(Transform parent, string name, float x = 0, float y = 0, float w = 100, float h = 100)

@@ -186,7 +186,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the method on every MonoBehaviour of the object; false when none has it.</summary>
-        internal static bool SendMessage(GameObject go, string name, object value)
+        internal static bool SendMessage(GameObject go, string name, object value, bool require)
         {
             bool any = false;
             foreach (Component c in go.m_Components.ToArray())
@@ -205,7 +205,7 @@ namespace UnityEngine
                     any = true;
                 }
             }
-            if (!any) Debug.LogError($"SendMessage {name} has no receiver!");
+            if (!any && require) Debug.LogError($"SendMessage {name} has no receiver!");
             return any;
         }
 
@@ -280,7 +280,7 @@ namespace UnityEngine
             s_Frame++;
             s_Phase = 1;
             Input.BeginFrame();
-            EventSystems.EventSystem.Process();
+            EventSystems.InputModule.Process();
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
             {
                 if (mb.m_Started || !mb.m_EnableSent || mb.m_Destroyed) continue;
@@ -551,6 +551,7 @@ namespace UnityEngine
             s_SceneName = "";
             s_SceneIndex = -1;
             s_PendingScene = null;
+            AudioSource.s_Log.Clear();
             foreach (Action hook in s_ResetHooks) hook();
         }
     }

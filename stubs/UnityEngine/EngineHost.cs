@@ -71,7 +71,7 @@ namespace UnityEngine
         {
             Engine.Reset();
             Input.Reset();
-            EventSystem.Reset();
+            InputModule.Reset();
             PlayerPrefs.Forget();
             AudioListener.volume = 1;
         }
@@ -117,7 +117,7 @@ namespace UnityEngine
         }
 
         /// <summary>The object the UI pointer would hit at this screen point.</summary>
-        public static GameObject Raycast(Vector2 screen) => EventSystem.Raycast(screen);
+        public static GameObject Raycast(Vector2 screen) => InputModule.Raycast(screen);
 
         // ---- objects ----
 
@@ -141,7 +141,7 @@ namespace UnityEngine
         public static Component[] Components(GameObject go) => go.m_Components.Where(c => !c.m_Destroyed).ToArray();
 
         /// <summary>SendMessage; false when no script of the object has the method.</summary>
-        public static bool Send(GameObject go, string method, object value = null) => Engine.SendMessage(go, method, value);
+        public static bool Send(GameObject go, string method, object value = null) => Engine.SendMessage(go, method, value, true);
 
         // ---- building scenes and prefabs ----
 
@@ -178,6 +178,9 @@ namespace UnityEngine
             rt.m_Pivot = pivot;
             rt.anchoredPosition = pos;
         }
+
+        /// <summary>A new material, as an asset of the scene would be.</summary>
+        public static Material NewMaterial(string name) => new Material { name = name };
 
         public static void Tag(GameObject go, string tag) => go.m_Tag = tag;
         public static void SortOrder(GameObject root, int order) => root.m_SortOrder = order;
@@ -221,6 +224,9 @@ namespace UnityEngine
             }
             return string.Join(", ", s);
         }
+
+        /// <summary>Every sound played so far, with its time.</summary>
+        public static IReadOnlyList<string> AudioLog => AudioSource.s_Log;
 
         public static Vector3 LinePosition(LineRenderer line, int index) => line.m_Positions[index];
 

@@ -83,11 +83,28 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
     }
 
+    public class EventSystem : UIBehaviour
+    {
+        static EventSystem s_Current;
+
+        public static EventSystem current
+        {
+            get
+            {
+                if (s_Current == null) s_Current = new GameObject("EventSystem").AddComponent<EventSystem>();
+                return s_Current;
+            }
+        }
+
+        /// <summary>Whether a UI graphic that takes the pointer lies under it.</summary>
+        public bool IsPointerOverGameObject() => InputModule.Raycast(Input.mousePosition) != null;
+    }
+
     /// <summary>
     /// The UI's pointer input, as Unity's event system delivers it: the topmost raycast-target graphic under
     /// the pointer, events bubbling up to the first object that handles them, a drag after 10 pixels.
     /// </summary>
-    internal static class EventSystem
+    internal static class InputModule
     {
         static GameObject s_Press, s_Drag;
         static bool s_Dragging, s_Clickable;
@@ -199,5 +216,8 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static Scene GetActiveScene() => new Scene { name = Engine.s_SceneName, buildIndex = Engine.s_SceneIndex };
+
+        /// <summary>The scene loads at the end of this frame; the objects of the old one go, but those kept on load.</summary>
+        public static void LoadScene(string sceneName) => Engine.s_PendingScene = sceneName;
     }
 }

@@ -142,6 +142,7 @@ namespace UnityEngine
             }
             if (!s_Art.TryGetValue(typeof(T).Name + path, out Object art) || !art)
             {
+                if (typeof(T) == typeof(AudioClip)) return new AudioClip { name = path } as T;
                 Texture2D tex = Texture2D.Placeholder(path);
                 art = typeof(T) == typeof(Sprite) ? Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f) : tex;
                 art.name = tex.name;
@@ -174,7 +175,33 @@ namespace UnityEngine
         public static int antiAliasing { get; set; }
     }
 
-    public sealed class AudioClip : Object { }
+    public sealed class AudioClip : Object
+    {
+        // Placeholder clips (the sounds are missing) last a second.
+        public float length => 1;
+    }
+
+    /// <summary>Plays nothing aloud; each play is recorded with its time for the host.</summary>
+    public sealed class AudioSource : Behaviour
+    {
+        internal static readonly List<string> s_Log = new List<string>();
+        double m_Start = double.MinValue;
+        bool m_Playing;
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1;
+        public bool loop { get; set; }
+        public bool isPlaying => m_Playing && (loop || clip != null && Time.timeAsDouble < m_Start + clip.length);
+
+        public void Play()
+        {
+            m_Start = Time.timeAsDouble;
+            m_Playing = true;
+            s_Log.Add($"{Time.time:0.00}s {clip?.name}{(loop ? " (loop)" : "")}{(AudioListener.volume == 0 ? " (muted)" : "")}");
+        }
+
+        public void Stop() => m_Playing = false;
+    }
 
     public static class AudioListener
     {

@@ -100,7 +100,8 @@ namespace UnityEngine
             return default;
         }
 
-        public void SendMessage(string methodName, object value = null) => Engine.SendMessage(this, methodName, value);
+        public void SendMessage(string methodName, object value = null) => Engine.SendMessage(this, methodName, value, true);
+        public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.SendMessage(this, methodName, value, options == SendMessageOptions.RequireReceiver);
 
         public static GameObject FindGameObjectWithTag(string tag)
         {
@@ -144,7 +145,10 @@ namespace UnityEngine
         }
 
         public void SendMessage(string methodName, object value = null) => m_GameObject.SendMessage(methodName, value);
+        public void SendMessage(string methodName, object value, SendMessageOptions options) => m_GameObject.SendMessage(methodName, value, options);
     }
+
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Behaviour : Component
     {

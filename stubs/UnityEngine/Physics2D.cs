@@ -10,17 +10,20 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
 
         internal virtual bool Contains(Vector2 point) => false;
+
+        public bool OverlapPoint(Vector2 point) => Contains(point);
     }
 
     public sealed class BoxCollider2D : Collider2D
     {
         internal Vector2 m_Size = Vector2.one;
 
-        /// <summary>Added after a sprite, the box takes the sprite's size, as Unity does.</summary>
+        /// <summary>Added after a sprite, the box takes the sprite's size; on a UI object, its rect's.</summary>
         internal void FitToSprite()
         {
             SpriteRenderer sr = GetComponent<SpriteRenderer>();
             if (sr != null && sr.sprite != null) m_Size = sr.sprite.Size / Sprite.PixelsPerUnit;
+            else if (transform is RectTransform rt) m_Size = rt.Size;
         }
 
         internal override bool Contains(Vector2 point)

@@ -72,8 +72,12 @@ namespace UnityEngine
     {
         internal Dictionary<string, object> m_Values = new Dictionary<string, object>();
 
-        internal Material Copy() => new Material { name = name, m_Values = new Dictionary<string, object>(m_Values) };
+        internal Material() { }
+        public Material(Material source) { name = source.name; m_Values = new Dictionary<string, object>(source.m_Values); }
 
+        internal Material Copy() => new Material(this);
+
+        public Texture mainTexture { get => m_Values.TryGetValue("_MainTex", out object t) ? (Texture)t : null; set => m_Values["_MainTex"] = value; }
         public void SetFloat(string name, float value) => m_Values[name] = value;
         public void SetTextureScale(string name, Vector2 value) => m_Values[name + "_ST"] = value;
     }
@@ -118,11 +122,22 @@ namespace UnityEngine
             m_Pixels = new Color32[width * height];
         }
 
-        /// <summary>A blank picture standing in for missing art, named after its path.</summary>
-        internal static Texture2D Placeholder(string path) =>
-            new Texture2D(100, 100) { m_Path = path, name = Path.GetFileNameWithoutExtension(path) };
+        /// <summary>A blank white picture standing in for missing art, named after its path.</summary>
+        internal static Texture2D Placeholder(string path)
+        {
+            var t = new Texture2D(100, 100) { m_Path = path, name = Path.GetFileNameWithoutExtension(path) };
+            Array.Fill(t.m_Pixels, new Color32(255, 255, 255, 255));
+            return t;
+        }
 
         public void Apply() { }
+
+        public Color GetPixel(int x, int y) => x < 0 || y < 0 || x >= m_Width || y >= m_Height ? Color.clear : (Color)m_Pixels[y * m_Width + x];
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = color;
+        }
 
         /// <summary>Decodes a PNG and takes its size.</summary>
         public bool LoadImage(byte[] data)

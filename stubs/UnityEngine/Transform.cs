@@ -27,9 +27,9 @@ namespace UnityEngine
             set => LocalPos = m_Parent == null ? value : m_Parent.InverseTransformPoint(value);
         }
 
-        internal Vector3 TransformPoint(Vector3 p) => position + WorldRotation * Vector3.Scale(LossyScale, p);
+        public Vector3 TransformPoint(Vector3 p) => position + WorldRotation * Vector3.Scale(LossyScale, p);
 
-        internal Vector3 InverseTransformPoint(Vector3 w)
+        public Vector3 InverseTransformPoint(Vector3 w)
         {
             Vector3 d = Quaternion.Inverse(WorldRotation) * (w - position);
             Vector3 s = LossyScale;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Example;
+using JALTARIO;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,18 @@ namespace Game.Tests
             Registry.RegisterAll();
             EngineHost.Reset();
             EngineHost.DataPath = m_Data;
+            // The game's own statics start afresh, as in a new process.
+            BasePageManager.sharedData.Clear();
+            UnlockManager.currentLv = 1;
+            AdAutoAnchor.s_BannerIsShow = false;
+            MapPageManager.s_DonotShowInterstitialAds = false;
+        }
+
+        /// <summary>A camera and a UI canvas, for what needs no scene of its own.</summary>
+        protected static void Stage()
+        {
+            Build.Camera();
+            Build.Canvas();
         }
 
         public virtual void Dispose()
