@@ -400,7 +400,7 @@ namespace JALTARIO
             return target;
         }
 
-        public void ShowTips(Vector3 startPos, Vector3 toPos, float tweenTime, int loopCount)
+        public void ShowTips(Vector3 startPos, Vector3 toPos, float tweenTime, int loopCount = -1)
         {
             this.m_Tips.gameObject.SetActive(true);
             // The Vector3 is narrowed to a Vector2, so z is dropped.

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace JALTARIO
+{
+    /// <summary>
+    /// The story of the DecoNotebook level.
+    /// </summary>
+    public class DecoNotebookStoryController : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace JALTARIO
+{
+    /// <summary>
+    /// Decorating the cupcake of the DiningRoom level.
+    /// </summary>
+    public class DecorateCupcakePopup : BasePopUp
+    {
+    }
+}
