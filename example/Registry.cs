@@ -12,6 +12,9 @@ namespace Example
             if (s_Done) return;
             s_Done = true;
             Prefabs.Register();
+            // Build order: the story, the map, then the levels in day order.
+            StoryScene.Register();
+            MapScene.Register();
         }
     }
 }

@@ -14,13 +14,25 @@ namespace JALTARIO
             PluginManager.Instance.OnAdsShowHandler += OnAdsShowHandler;
             PluginManager.Instance.OnAdsRemoveHandler += OnAdsRemoveHandler;
 
+            // The flag is flipped first, or the handlers would see nothing to change.
             if (s_BannerIsShow)
             {
+                s_BannerIsShow = false;
                 OnAdsShowHandler(AdType.Banner);
             }
             else
             {
+                s_BannerIsShow = true;
                 OnAdsRemoveHandler(AdType.Banner);
+            }
+        }
+
+        void OnDestroy()
+        {
+            if (PluginManager.HasInstance)
+            {
+                PluginManager.Instance.OnAdsShowHandler -= OnAdsShowHandler;
+                PluginManager.Instance.OnAdsRemoveHandler -= OnAdsRemoveHandler;
             }
         }
 

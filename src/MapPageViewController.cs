@@ -82,7 +82,7 @@ namespace JALTARIO
             for (int i = 0; i < m_LevelRoot.childCount; i++)
             {
                 Transform tr = m_LevelRoot.GetChild(i);
-                if (i==m_CurrentLv-1)
+                if (i==UnlockManager.currentLv-1)
                 {
                     tr.GetComponent<SpriteRenderer>().sprite = m_LevelSpriteHilghtList[i];
                 }

@@ -131,8 +131,6 @@ namespace Game.Tests
         [Fact]
         public void ClosingTheSceneLockUnpaidGoesBackToTheMap()
         {
-            string missing = null;
-            EngineHost.MissingScene = name => missing = name;
             EngineHost.LoadScene("TestPage");
             EngineHost.Wait(0.5f);
             int ready = 0;
@@ -141,8 +139,7 @@ namespace Game.Tests
             EngineHost.Click(EngineHost.Find("UI/IapPopUp(Clone)/Container/BtnClose"));
             EngineHost.Wait(1);
             Assert.Equal(0, ready);
-            Assert.Equal(UnlockManager.LEVEL_NAME_MAPPAGE, missing);
-            EngineHost.MissingScene = null;
+            Assert.Equal(UnlockManager.LEVEL_NAME_MAPPAGE, EngineHost.ActiveScene);
         }
 
         [Fact]
