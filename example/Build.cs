@@ -94,6 +94,33 @@ namespace Example
             return sr;
         }
 
+        /// <summary>
+        /// A tool dragged onto target colliders: "name" with a UGUIDrag and a CollisionTriggerTool,
+        /// its picture "DragTarget" the part that moves.
+        /// </summary>
+        public static CollisionTriggerTool DragTool(Transform parent, string name, float x, float y, params Collider2D[] targets)
+        {
+            RectTransform tool = Ui(parent, name, x, y);
+            UGUIDrag drag = tool.Add<UGUIDrag>();
+            drag.dragTarget = Image(tool, "DragTarget").transform;
+            CollisionTriggerTool trigger = tool.Add<CollisionTriggerTool>();
+            trigger.drager = drag;
+            trigger.colliders = targets;
+            return trigger;
+        }
+
+        /// <summary>A world object with a box collider of w x h units, something tools are dropped on.</summary>
+        public static BoxCollider2D Target(Transform parent, string name, float x, float y, float w = 1, float h = 1)
+        {
+            BoxCollider2D box = Go(parent, name, x, y).Add<BoxCollider2D>();
+            EngineHost.ColliderSize(box, new Vector2(w, h));
+            return box;
+        }
+
+        /// <summary>A UI object with a collider the size of its rect.</summary>
+        public static BoxCollider2D UiTarget(Transform parent, string name, float x, float y, float w = 100, float h = 100) =>
+            Ui(parent, name, x, y, w, h).Add<BoxCollider2D>();
+
         /// <summary>The main camera, orthographic, at z -10.</summary>
         public static Camera Camera()
         {
