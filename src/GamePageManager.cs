@@ -90,7 +90,7 @@ namespace JALTARIO
 
         /// <summary>
         /// The lock of a paid level: onReady runs at once when the full game was bought. Otherwise
-        /// the purchase popup shows; buying there runs onReady, closing it goes back to the map.
+        /// the purchase popup shows, and onReady runs only if the purchase went through there.
         /// </summary>
         protected void ShowSceneLock(string levelName, System.Action onReady)
         {
@@ -105,10 +105,6 @@ namespace JALTARIO
                 if (PluginManager.Instance.IsPurchased(IapPopUp.IapShopType.Full_Level))
                 {
                     onReady();
-                }
-                else
-                {
-                    Loading.Create(UnlockManager.LEVEL_NAME_MAPPAGE, false);
                 }
             });
         }

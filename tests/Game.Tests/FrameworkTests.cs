@@ -129,7 +129,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ClosingTheSceneLockUnpaidGoesBackToTheMap()
+        public void ClosingTheSceneLockUnpaidLeavesTheLevelUnstarted()
         {
             EngineHost.LoadScene("TestPage");
             EngineHost.Wait(0.5f);
@@ -138,8 +138,9 @@ namespace Game.Tests
             EngineHost.Wait(0.5f);
             EngineHost.Click(EngineHost.Find("UI/IapPopUp(Clone)/Container/BtnClose"));
             EngineHost.Wait(1);
+            Assert.Null(IapPopUp.Instance);
             Assert.Equal(0, ready);
-            Assert.Equal(UnlockManager.LEVEL_NAME_MAPPAGE, EngineHost.ActiveScene);
+            Assert.Equal("TestPage", EngineHost.ActiveScene);
         }
 
         [Fact]
