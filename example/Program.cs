@@ -17,7 +17,7 @@ namespace Example
     /// </summary>
     public static class Program
     {
-        const string Help = "commands: wait <seconds> | click <path> | drag <path> <target path> | call <path> <Component.Method> [args] | popup <prefab> | show <path> | state | resume | quit";
+        const string Help = "commands: wait <seconds> | click <path> | drag <path> <target path> [frames] | call <path> <Component.Method> [args] | popup <prefab> | show <path> | state | resume | quit";
 
         public static int Main(string[] args)
         {
@@ -69,7 +69,8 @@ namespace Example
                         EngineHost.Click(target);
                         return $"tap at ({at.x:0},{at.y:0}){(hit != null ? " on UI " + EngineHost.PathOf(hit) : "")}";
                     case "drag":
-                        EngineHost.Drag(Find(w[1]), Find(w[2]));
+                        // A slow drag (more frames) keeps a tool longer over what it rubs.
+                        EngineHost.Drag(Find(w[1]), Find(w[2]), w.Length > 3 ? int.Parse(w[3]) : 12);
                         return null;
                     case "call":
                         return Call(Find(w[1]), w[2], w.Skip(3).ToArray());

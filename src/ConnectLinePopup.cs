@@ -84,8 +84,8 @@ namespace JALTARIO
                 AudioManager.Instance.PlaySoundEffect("Home/Welding", 1, 0, true);
             }));
 
-            DecoNotebookPageManager.Instance.togetherParticle.transform.position = tool.currentCollider.transform.position;
-            DecoNotebookPageManager.Instance.togetherParticle.Play();
+            CurePageManager.Instance.togetherParticle.transform.position = tool.currentCollider.transform.position;
+            CurePageManager.Instance.togetherParticle.Play();
             // The tool is destroyed only after its collider position has been read above.
             Destroy(tool.gameObject);
             m_count++;

@@ -151,7 +151,7 @@ namespace JALTARIO
             uiController.HideSecondBar();
             yield return new WaitForSeconds(2);
             // 入场闪烁
-            StartCoroutine(DecoNotebookPageManager.Instance.uiController.FlashWhiteScreen(0.05f, 1f));
+            StartCoroutine(Instance.uiController.FlashWhiteScreen(0.05f, 1f));
             storyController.gameObject.SetActive(true);
             storyController.StartCoroutine(storyController.StartLevelEndStoryAnim());
             // The block is removed as soon as the end story starts, not when it ends.

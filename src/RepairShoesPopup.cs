@@ -243,7 +243,7 @@ namespace JALTARIO
 
         public void OnGlueHover(CollisionTriggerTool tool)
         {
-            // Input stays blocked from the glue hover until the glue animation ends.
+            // Input stays blocked from the glue hover until Complete closes the popup.
             BlockLayer.Show("BlockLayer2");
             tool.HideDraggingTip();
             tool.enabled = false;
@@ -271,7 +271,6 @@ namespace JALTARIO
             m_Sauce.gameObject.SetActive(false);
             m_Finish = true;
             StartCoroutine(Complete());
-            BlockLayer.Remove(0f);
         }
 
     }

@@ -6,7 +6,7 @@ namespace JALTARIO
 {
 	/// <summary>
 	/// Star game. The stars are drawn by PathPoint objects, and OnGameFinish is called from outside
-	/// when the chain is done. Closing always zooms the notebook view out.
+	/// when the chain is done. Closing zooms the notebook view out when the notebook level is open.
 	/// </summary>
 	public class StarGamePopup : BasePopUp {
 		[Space]
@@ -38,7 +38,10 @@ namespace JALTARIO
 
 		protected override void OnClose(){
 			base.OnClose();
-            DecoNotebookPageManager.Instance.viewController.ZoomOut();
+            if (DecoNotebookPageManager.Instance)
+            {
+                DecoNotebookPageManager.Instance.viewController.ZoomOut();
+            }
         }
 
 		IEnumerator InitGame(){
@@ -83,8 +86,8 @@ namespace JALTARIO
 			m_Title.GetComponent<Image>().DOFade (1, 0.5f);
 			m_StarImage.GetComponent<Image>().DOFade (1,0.5f);
 
-			DecoNotebookPageManager.Instance.quanpingsmallParticle.transform.position=Vector3.up*0.5f;
-			DecoNotebookPageManager.Instance.quanpingsmallParticle.Play();
+			GamePageManager.gamePageInstance.quanpingsmallParticle.transform.position=Vector3.up*0.5f;
+			GamePageManager.gamePageInstance.quanpingsmallParticle.Play();
 			AudioManager.Instance.PlaySoundEffect("UI/theStarsFlash",1,0,true);
 			yield return new WaitForSeconds (2.5f);
 			BlockLayer.Remove ();
