@@ -411,7 +411,7 @@ namespace JALTARIO
 
         /// <summary>
         /// Does nothing until an ornament has been picked. Closing either the ornament bar or the
-        /// closet bar sets STEP_1.
+        /// closet bar sets STEP_1 and opens tool 2, as Tool1Complete does.
         /// </summary>
         public void CloseSelectDeco()
         {
@@ -419,6 +419,7 @@ namespace JALTARIO
             if (!BoxingPageManager.Instance.STEP_1)
             {
                 BoxingPageManager.Instance.STEP_1 = true;
+                BoxingPageManager.Instance.m_UiController.SetToolEnable(2);
             }
             BoxingPageManager.Instance.quanpingParticle.Play();
             BoxingPageManager.Instance.CheckLevelComplete();
@@ -446,6 +447,7 @@ namespace JALTARIO
             if (!BoxingPageManager.Instance.STEP_1)
             {
                 BoxingPageManager.Instance.STEP_1 = true;
+                BoxingPageManager.Instance.m_UiController.SetToolEnable(2);
             }
             BoxingPageManager.Instance.quanpingParticle.Play();
 

@@ -35,6 +35,7 @@ namespace JALTARIO
             m_StoryController.Init();
             m_UiController.Init();
             m_GameController.Init();
+            DialogManager.GetInstance().InitDialog("dialog/Dialog_Level_Boxing.xml");
 
             for (int i = 0; i < m_CustomMaterialInfoList.Length; i++)
             {
@@ -65,12 +66,12 @@ namespace JALTARIO
             ModuleManager.Instance.EnterModule("comb1.0_noncore_boxing",false);
             string[] intorString = { "Day 6\n\nHarry's girlfriend is Karlie, the top model Karlie. I am so jealous of her. I feel I can't focus on my job now, I need to let it go!", "JALTARIO/Level_Boxing/o40", "9.2" };
             IntroPopup intor = IntroPopup.CreateIntro(intorString);
-            // The intro starts only after the scene-lock callback fires. Gameplay starts only when
-            // the intro closes.
+            // The intro starts only after the scene-lock callback fires. The opening story starts
+            // when the intro closes, and gameplay when the story ends or is skipped.
             ShowSceneLock(UnlockManager.LEVEL_NAME_LIST[UnlockManager.LEVEL_6], () =>
                  {
                      intor.StartIntro();
-                     intor.onCloseEvent.AddListener(() => { StartGame(); });
+                     intor.onCloseEvent.AddListener(() => { m_StoryController.PlayStartStory(); });
                  });
         }
 

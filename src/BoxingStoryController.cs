@@ -63,6 +63,7 @@ namespace JALTARIO
 			m_StartStory.animation.Play();
 			yield return new WaitForSeconds(0.2f);
 			ShowSkip();
+			DialogManager.Instance.SetActive(true);
 			DialogManager.Instance.ShowDialog(0);
 			yield return new WaitForSeconds(1);
 			DialogManager.Instance.ShowDialog(1);
@@ -79,6 +80,7 @@ namespace JALTARIO
 			BoxingPageManager.Instance.m_UiController.StartCoroutine(BoxingPageManager.Instance.m_UiController.FlashWhiteScreen(0.8f, 0.8f));
 			yield return new WaitForSeconds(0.8f);
 			HideSkip();
+			DialogManager.Instance.SetActive(false);
 			BoxingPageManager.Instance.StartGame();
 		}
 

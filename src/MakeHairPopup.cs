@@ -77,7 +77,8 @@ namespace JALTARIO
             this.Close();
             onCloseEvent.AddListener(() =>
             {
-                BoxingPageManager.Instance.m_GameController.Tool2Complete();
+                if (BoxingPageManager.Instance)
+                    BoxingPageManager.Instance.m_GameController.Tool2Complete();
             });
 
             BlockLayer.Remove();

@@ -55,9 +55,10 @@ namespace JALTARIO
             }
             m_Dragging = true;
             dragTarget.DOKill();
-            // The picture is lifted to the top of the UI so it shows above everything it crosses.
+            // The picture is lifted to the top of the UI so it shows above everything it crosses;
+            // the UI ends at the last RectTransform, as the page holding the canvas has none.
             Transform top = transform;
-            while (top.parent != null)
+            while (top.parent is RectTransform)
             {
                 top = top.parent;
             }
