@@ -289,6 +289,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheEndCardTypesTheEndThenGoesBackToTheMap()
+        {
+            EngineHost.LoadScene("Boxing");
+            EngineHost.Wait(1);
+            // Nothing starts it in the game; a try calls it the same way.
+            Page.StartCoroutine((System.Collections.IEnumerator)typeof(BoxingPageManager)
+                .GetMethod("ShowNextStory", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Page, null));
+            EngineHost.Wait(2.5f);
+            Assert.Contains("comic.png", Look(Ui + "NextStory/Bg"));
+            Assert.Equal("The End!", Find(Ui + "NextStory/Text2").GetComponent<Text>().text);
+            Assert.False(On(Ui + "NextStory/Text"));
+            EngineHost.Wait(8);
+            Assert.Equal("Map", EngineHost.ActiveScene);
+        }
+
+        [Fact]
+        public void TheCameraZoomsInOnAPointAndBackOut()
+        {
+            Play();
+            Transform room = Find("BoxingPage/Game/Container").transform;
+            Page.m_GameController.ZoomIn(2, new Vector3(-1, 1, 0), 0.5f);
+            EngineHost.Wait(0.6f);
+            Assert.Equal((2f, new Vector3(-1, 1, 0)), (room.localScale.x, room.localPosition));
+            Page.m_GameController.ZoomOut();
+            EngineHost.Wait(0.5f);
+            Assert.Equal((1f, Vector3.zero), (room.localScale.x, room.localPosition));
+        }
+
+        [Fact]
         public void TheSchoolClosetPuzzleRevealsItsPictureAndCountsAsTheHairStep()
         {
             EngineHost.LoadScene("Boxing");

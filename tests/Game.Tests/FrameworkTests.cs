@@ -24,6 +24,8 @@ namespace Game.Tests
 
         static FrameworkTests()
         {
+            // After the game's scenes, so that the Story keeps build index 0 whichever class runs first.
+            Registry.RegisterAll();
             EngineHost.RegisterScene("TestPage", () =>
             {
                 Build.Camera();
