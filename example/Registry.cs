@@ -15,6 +15,7 @@ namespace Example
             // Build order: the story, the map, then the levels in day order.
             StoryScene.Register();
             MapScene.Register();
+            DecoNotebookScene.Register();
         }
     }
 }

@@ -65,6 +65,7 @@ namespace JALTARIO
             GamePageManager.gamePageInstance.SetSounds(m_Sounds);
             // The pen bar opens first, so drawing works right away.
             ShowSecondBar(penIcons);
+            paintCanvas.Init();
             paintCanvas.canvasMat.SetFloat("_BlendSrc", 1);
         }
 

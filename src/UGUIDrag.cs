@@ -57,7 +57,7 @@ namespace JALTARIO
             dragTarget.DOKill();
             // The picture is lifted to the top of the UI so it shows above everything it crosses.
             Transform top = transform;
-            while (top.parent != null)
+            while (top.parent is RectTransform)
             {
                 top = top.parent;
             }

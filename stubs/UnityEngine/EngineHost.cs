@@ -100,16 +100,16 @@ namespace UnityEngine
             Frame();
         }
 
-        /// <summary>Press on the object, move to the target over some frames, release there.</summary>
+        /// <summary>Press on the object, move to the target over some frames (following it if it moves), release there.</summary>
         public static void Drag(GameObject go, GameObject target, int steps = 12)
         {
-            Vector2 from = ScreenPoint(go), to = ScreenPoint(target);
+            Vector2 from = ScreenPoint(go);
             PointerMove(from);
             PointerDown();
             Frame();
             for (int i = 1; i <= steps; i++)
             {
-                PointerMove(from + (to - from) * ((float)i / steps));
+                PointerMove(from + (ScreenPoint(target) - from) * ((float)i / steps));
                 Frame();
             }
             PointerUp();
