@@ -76,9 +76,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheIntroOpensTheDayThenTheBarComesInWithOnlyThePencilOpen()
+        public void FromTheMapTheIntroOpensTheDayThenTheBarComesInWithOnlyThePencilOpen()
         {
-            EngineHost.LoadScene("DecoNotebook");
+            UnlockManager.instance.SetMapLevel(5);
+            PlayerPrefs.SetInt("frist_enter_map", 1);
+            EngineHost.LoadScene("Map");
+            EngineHost.Wait(3);
+            Click("MapPage/View/Container/Levels/D5", 2);
+            Assert.Equal("DecoNotebook", EngineHost.ActiveScene);
             EngineHost.Wait(1);
             Assert.StartsWith("Day 5", Find("DecoNotebookPage/UI/IntroPopup(Clone)/Container/Text").GetComponent<Text>().text);
             Assert.False(Find(Bar.TrimEnd('/')).activeSelf);
