@@ -51,13 +51,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void UnpaidTheLockShowsAndClosingItGoesBackToTheMap()
+        public void UnpaidTheLockShowsAndClosingItLeavesTheDayUnstarted()
         {
             EngineHost.LoadScene("Boxing");
             EngineHost.Wait(1);
             Assert.NotNull(IapPopUp.Instance);
             Click(Ui + "IapPopUp(Clone)/Container/BtnClose", 4);
-            Assert.Equal("Map", EngineHost.ActiveScene);
+            Assert.Null(IapPopUp.Instance);
             Assert.DoesNotContain(EngineHost.AudioLog, s => s.Contains("Level_Boxing/o40"));
         }
 
