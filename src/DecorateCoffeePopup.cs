@@ -299,9 +299,9 @@ namespace JALTARIO
             onCloseEvent.AddListener(() =>
             {
                 var brush = m_Cream.transform.parent.GetComponent<RectTransform>();
-                // The sprites are read when the close event fires. They are passed even if their
-                // image is hidden.
-                MakeupPageManager.Instance.gameViewController.Tool1Complete(m_Cream.sprite,m_Sprinkle.sprite,m_Straw.sprite);
+                // The sprites are read when the close event fires; a cleared (hidden) cream or
+                // sprinkle passes none.
+                MakeupPageManager.Instance.gameViewController.Tool1Complete(m_Cream.gameObject.activeSelf ? m_Cream.sprite : null, m_Sprinkle.gameObject.activeSelf ? m_Sprinkle.sprite : null, m_Straw.sprite);
             });
         }
 

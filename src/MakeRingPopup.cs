@@ -72,7 +72,8 @@ namespace JALTARIO
             yield return new WaitForSeconds(0.5f);
             Close();
             onCloseEvent.AddListener(() => {
-                MakeupPageManager.Instance.gameViewController.Tool4Complete();
+                if (MakeupPageManager.Instance)
+                    MakeupPageManager.Instance.gameViewController.Tool4Complete();
                 ;
             });
             BlockLayer.Remove();
@@ -150,8 +151,8 @@ namespace JALTARIO
 				yield return new WaitForSeconds (0.2f);
 	
 			}
-            MakeupPageManager.Instance.quanpingsmallParticle.transform.position = tool.currentCollider.transform.position;
-            MakeupPageManager.Instance.quanpingsmallParticle.Play();
+            GamePageManager.gamePageInstance.quanpingsmallParticle.transform.position = tool.currentCollider.transform.position;
+            GamePageManager.gamePageInstance.quanpingsmallParticle.Play();
             AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/shiny");
 
 			var objName = "Level_Makeup/MakeRingPopup/ring2.png";
@@ -196,8 +197,8 @@ namespace JALTARIO
 			m_Word.DOFade (1, 4);
 			
 			s.OnComplete (() => { 
-                MakeupPageManager.Instance.quanpingsmallParticle.transform.position = tool.currentCollider.transform.position;
-                MakeupPageManager.Instance.quanpingsmallParticle.Play();
+                GamePageManager.gamePageInstance.quanpingsmallParticle.transform.position = tool.currentCollider.transform.position;
+                GamePageManager.gamePageInstance.quanpingsmallParticle.Play();
                 AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/shiny");
                 AudioManager.Instance.StopMusicByPath ("Level_Makeup/screw");
 				HideTool(2);

@@ -242,13 +242,13 @@ namespace JALTARIO
 
         public void OnTool3Hover(CollisionTriggerTool tool)
         {
-            // Counts hover calls, and completion comes after 180 of them. The counter is not reset
-            // here, so later calls reach Tool3Complete again. The STEP_3 guard keeps the level
-            // count at one.
+            // Counts hover calls, and completion comes after 180 of them. The counter starts over,
+            // so combing again takes another 180. The STEP_3 guard keeps the level count at one.
             m_hoverHairTick++;
             tool.HideDraggingTip();
             if (m_hoverHairTick >= 180)
             {
+                m_hoverHairTick = 0;
                 // Stops the comb loop, which is started outside this method.
                 AudioManager.Instance.StopMusicByPath("JALTARIO/Common/comb_use");
                 tool.drager.BackPosition();
