@@ -30,7 +30,6 @@ namespace Example
             page.levelfinishParticle = Particle(page.transform, "LevelFinishParticle");
             page.quanpingParticle = Particle(page.transform, "QuanpingParticle");
             page.quanpingsmallParticle = Particle(page.transform, "QuanpingSmallParticle");
-            page.togetherParticle = Particle(page.transform, "TogetherParticle");
 
             // The room: the girl walks in from the right; what the tools are dropped on is on her.
             MakeupGameViewController view = B.Go(page.transform, "View").Add<MakeupGameViewController>();
@@ -260,8 +259,6 @@ namespace Example
                 B.Wire(trigger.onHover, popup, "OnTool" + (i + 1) + "Hover");
                 popup.m_ToolList[i] = (RectTransform)tool.transform;
             }
-            popup.secondContent = B.Ui(box, "Content");
-            popup.handTip = (RectTransform)B.Image(box, "HandTip", 0, 0, 80, 80, "JALTARIO/UI/hand.png").Hide().transform;
             B.Button(box, "BtnClose", 260, 400, popup, "Close");
             return popup.gameObject;
         }
