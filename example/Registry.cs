@@ -19,6 +19,7 @@ namespace Example
             MatchClothScene.Register();
             DecoNotebookScene.Register();
             BoxingScene.Register();
+            DiningRoomScene.Register();
         }
     }
 }

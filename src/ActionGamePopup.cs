@@ -125,13 +125,14 @@ namespace JALTARIO
 
         IEnumerator Finish()
         {
-            CurePageManager.Instance.quanpingsmallParticle.transform.position = Vector3.zero;
-            CurePageManager.Instance.quanpingsmallParticle.Play();
+            GamePageManager.gamePageInstance.quanpingsmallParticle.transform.position = Vector3.zero;
+            GamePageManager.gamePageInstance.quanpingsmallParticle.Play();
             AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/shiny", 1, 0, true);
             yield return new WaitForSeconds(2);
             Close();
             onCloseEvent.AddListener(() => {
-                CurePageManager.Instance.viewController.OnTool5Complete();
+                if (CurePageManager.Instance)
+                    CurePageManager.Instance.viewController.OnTool5Complete();
             });
             BlockLayer.Remove(0);
         }

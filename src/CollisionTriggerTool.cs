@@ -123,11 +123,11 @@ namespace JALTARIO
         }
 
         /// <summary>
-        /// The tool now takes only the collider on target.
+        /// The tool now takes only the collider on target or under it.
         /// </summary>
         public void SetCollider(Transform target)
         {
-            colliders = new Collider2D[] { target.GetComponent<Collider2D>() };
+            colliders = new Collider2D[] { target.GetComponentInChildren<Collider2D>() };
         }
 
         public void SetDefauleSprite()

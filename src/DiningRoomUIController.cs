@@ -431,6 +431,7 @@ namespace JALTARIO
 			else
 			{
 				DiningRoomPageManager.Instance.storyController.StopLevelEndAnim();
+				DiningRoomPageManager.Instance.viewController.StopAllCoroutines();
 				DialogManager.GetInstance().SetActive(false);
 				DialogManager.GetInstance().HideAll();
 				DiningRoomPageManager.Instance.StartCoroutine(DiningRoomPageManager.Instance.ShowLevelComplete());

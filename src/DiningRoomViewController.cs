@@ -35,6 +35,7 @@ namespace JALTARIO
                 DiningRoomPageManager.Instance.viewController.gameObject.SetActive(true);
                 DiningRoomPageManager.Instance.viewController.m_Container.localPosition = Vector3.zero;
                 DiningRoomPageManager.Instance.uiController.StartCoroutine(DiningRoomPageManager.Instance.uiController.ShowUI());
+                AudioManager.Instance.PlayBgMusic(m_BgMusic, true);
 
                 AudioManager.Instance.PlaySoundEffect("Level_Party/decoit", 1, 0, true);
             }
@@ -554,9 +555,7 @@ namespace JALTARIO
                     scaleFactor = 768.0f / Screen.width;
                     scaleFactorY = 768.0f / Screen.width;
                 }
-                // Both axes are built from the current x scale times the factor.
-                float tempScale = m_MenuCardPaintSprite.transform.localScale.x;
-                m_MenuCardPaintSprite.transform.localScale = tempScale * new Vector3(scaleFactor, scaleFactorY, 1);
+                m_MenuCardPaintSprite.transform.localScale = new Vector3(scaleFactor, scaleFactorY, 1);
             }
 
             // Either this or the tool 6 path completes STEP_2, whichever comes first. The other

@@ -95,7 +95,7 @@ namespace JALTARIO
             yield return new WaitForSeconds(2f);
             Close();
             onCloseEvent.AddListener(() => {
-                CurePageManager.Instance.viewController.OnTool2Complete();
+                DiningRoomPageManager.Instance.viewController.OnTool2Complete();
             });
             BlockLayer.Remove(0);
         }
@@ -140,8 +140,8 @@ namespace JALTARIO
                         m_KnifeState = KNIFE_STATE_USED;
                         m_Butter.DOAnchorPosX(450f, 0.4f);
                         tool.drager.dragTarget.GetComponent<RectTransform>().DOAnchorPosX(450f, 0.4f);
-                        CurePageManager.Instance.quanpingsmallParticle.transform.position = tool.currentCollider.transform.position;
-                        CurePageManager.Instance.quanpingsmallParticle.Play();
+                        DiningRoomPageManager.Instance.quanpingsmallParticle.transform.position = tool.currentCollider.transform.position;
+                        DiningRoomPageManager.Instance.quanpingsmallParticle.Play();
                         AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/shiny", 1, 0, true);
                         ShowDecorate();
                         // Drag is turned off on both the tool and its drager, so the knife stays
@@ -167,8 +167,8 @@ namespace JALTARIO
             // Vector2.zero lands it at the centre of that parent.
             tool.drager.dragTarget.SetParent(tool.currentCollider.transform.parent);
             StartCoroutine(PlayDecorateHoverAnim(tool));
-            CurePageManager.Instance.quanpingsmallParticle.transform.position = tool.currentCollider.transform.position;
-            CurePageManager.Instance.quanpingsmallParticle.Play();
+            DiningRoomPageManager.Instance.quanpingsmallParticle.transform.position = tool.currentCollider.transform.position;
+            DiningRoomPageManager.Instance.quanpingsmallParticle.Play();
             AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/shiny", 1, 0, true);
         }
 
@@ -184,8 +184,8 @@ namespace JALTARIO
             m_DecorateCount++;
             if (m_DecorateCount >= 3)
             {
-                CurePageManager.Instance.quanpingsmallParticle.transform.position = m_GoodSandwich.transform.position;
-                CurePageManager.Instance.quanpingsmallParticle.Play();
+                DiningRoomPageManager.Instance.quanpingsmallParticle.transform.position = m_GoodSandwich.transform.position;
+                DiningRoomPageManager.Instance.quanpingsmallParticle.Play();
                 AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/shiny", 1, 0, true);
                 AudioManager.Instance.PlaySoundEffect("Level_Bakery/vanessa6", 1, 0, true);
                 m_GoodSandwich.gameObject.SetActive(true);
