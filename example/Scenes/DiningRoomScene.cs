@@ -258,6 +258,8 @@ namespace Example
                 B.Sprite(popup.m_SaladRoot, part, 0, 0.2f, dir + part + ".png").Hide();
             }
             BoxCollider2D bowl = B.Target(popup.m_SaladRoot, "BowlCollider", 0, 0, 2, 1.2f);
+            // Behind the dish, so that in the room a press picks the dish up.
+            bowl.transform.localPosition = new Vector3(0, 0, 0.1f);
             // The cucumber to cut, then the tomato in its place; each cut piece is a tool for the bowl.
             Image cucumber = B.Image(box, "Cucumber", 156, 183, 200, 120, dir + "cucumber.png");
             BoxCollider2D cuke = B.UiTarget(cucumber.transform, "CukeCollider", 0, 0, 200, 120);
