@@ -107,6 +107,9 @@ namespace JALTARIO
             AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/MagicWand", 1, 0, true);
             levelfinishParticle.Play();
             yield return new WaitForSeconds(2);
+            // The ending's talk, turned on when the ending started, ends with the level.
+            DialogManager.GetInstance().HideAll();
+            DialogManager.GetInstance().SetActive(false);
             BlockLayer.Remove();
             BasePopUp.Show<PresentPopupController>("PresentPopup");
         }

@@ -15,7 +15,7 @@ namespace Game.Tests
         static DiningRoomPageManager Page => DiningRoomPageManager.Instance;
         static string Dialog => Find("[DialogManager]/Dialog/Bubble/Text").GetComponent<Text>().text;
         static bool Shown(string path) => EngineHost.Find(path) != null && Find(path).activeInHierarchy;
-        static int Played(string sound) => EngineHost.AudioLog.Count(s => s.EndsWith(" " + sound) || s.Contains(" " + sound + " "));
+        static int Played(string sound) => EngineHost.AudioLog.Count(s => s.EndsWith(" " + sound));
         static string Look(string path) => EngineHost.Describe(Find(path));
         static int Popups(string name) => EngineHost.Roots.Sum(r => r.transform.GetComponentsInChildren<Transform>(true).Count(t => t.name == name + "(Clone)"));
 
@@ -54,7 +54,6 @@ namespace Game.Tests
         static void CleanTheStains()
         {
             for (int i = 1; i <= 7; i++) Hold(Bar + "Tool1", Room + "Stains/Stain" + i + "/Collider", 55);
-            EngineHost.Wait(0.5f);
         }
 
         static void PaintTheMenu()
@@ -90,7 +89,7 @@ namespace Game.Tests
             Click(Cake + "BtnOk", 1);
         }
 
-        /// <summary>The five steps as their jobs leave them, then the food served: salad, pizza, cupcake, and the cupcake again to the girl.</summary>
+        /// <summary>Once the fifth step has started the ending: salad, pizza, cupcake, and the cupcake again to the girl.</summary>
         static void ServeTheFood()
         {
             EngineHost.Wait(3.5f);
@@ -331,6 +330,7 @@ namespace Game.Tests
             Assert.Equal("Let's do it all again next week!", Dialog);
             EngineHost.Wait(3.5f);
             Assert.Equal(1, Popups("PresentPopup"));
+            Assert.False(Shown("[DialogManager]/Dialog"));
             Assert.Equal(finished + 1, UnlockManager.instance.GetLvCompleteCount());
             Assert.Equal(1, PlayerPrefs.GetInt("FristCompleteAnimPlay", 0));
 
