@@ -168,7 +168,10 @@ namespace Example
             B.Wire(image.Add<Button>().onClick, target, method, image.transform);
         }
 
-        /// <summary>A strip of icons "Item_n" with a "Color" or "Icon" picture; a tap calls method with the item, its transform or n.</summary>
+        /// <summary>
+        /// A strip of icons "Item_n" with a "Color" or "Icon" picture, and a ToggleGroup; a tap
+        /// calls method with n (no arg), the item's GameObject (a string arg) or its Transform.
+        /// </summary>
         static RectTransform Strip(Transform parent, string name, Object target, string method, int first, int count, string child, object arg = null)
         {
             RectTransform strip = B.Ui(parent, name, 0, 0, 130 * count, 120);
