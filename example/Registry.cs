@@ -20,6 +20,7 @@ namespace Example
             MakeupScene.Register();
             DecoNotebookScene.Register();
             BoxingScene.Register();
+            DiningRoomScene.Register();
         }
     }
 }
