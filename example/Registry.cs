@@ -17,6 +17,7 @@ namespace Example
             MapScene.Register();
             CureScene.Register();
             MatchClothScene.Register();
+            DressupScene.Register();
             DecoNotebookScene.Register();
             BoxingScene.Register();
         }

@@ -118,6 +118,7 @@ namespace JALTARIO
             m_LastSelectPhoto.transform.Find("Select").gameObject.SetActive(false);
             for (int i = 0; i < m_PhotoList.Length; ++i){
                 if(m_LastSelectPhoto.transform == m_PhotoList[i]){
+                    PlayerPrefs.SetInt("PhotoId", i + 1);
                     m_PhotoList[i].GetComponent<RectTransform>().SetAsLastSibling();
                     m_PhotoList[i].GetComponent<RectTransform>().DOAnchorPos(Vector2.zero, 0.8f);
                     m_PhotoList[i].DOScale(2, 0.8f);

@@ -49,6 +49,7 @@ namespace JALTARIO
         /// </summary>
         IEnumerator StartAnim()
         {
+            btnSkip.gameObject.SetActive(true);
             DressupPageManager.Instance.uiController.FlashScreen();
             yield return new WaitForSeconds(.5f);
             m_MainRoleAnimator.Play("o26");
@@ -60,6 +61,7 @@ namespace JALTARIO
             yield return new WaitForSeconds(6.5f);
             DressupPageManager.Instance.uiController.FlashScreen(.5f);
             yield return new WaitForSeconds(.5f);
+            DialogManager.Instance.HideAll();
             DressupPageManager.Instance.StartDressup();
         }
 

@@ -198,16 +198,16 @@ namespace JALTARIO
             }
 
             m_CurrentLightLevel = level;
-            // Lights 0 through level-1 are switched on and the rest off.
+            // Lights 1 through level are switched on and the rest off.
             for (int i = 0; i < 5; i++)
             {
                 if (i < level)
                 {
-                    DressupPageManager.Instance.uiController.SetLightOn(i);
+                    DressupPageManager.Instance.uiController.SetLightOn(i + 1);
                 }
                 else
                 {
-                    DressupPageManager.Instance.uiController.SetLightOff(i);
+                    DressupPageManager.Instance.uiController.SetLightOff(i + 1);
                 }
             }
         }

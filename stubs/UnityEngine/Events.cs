@@ -169,6 +169,8 @@ namespace UnityEngine.EventSystems
                     if (!go.activeInHierarchy || !(go.transform is RectTransform rt)) continue;
                     Graphic g = go.GetComponent<Graphic>();
                     if (g == null || !g.m_Enabled || !g.raycastTarget) continue;
+                    // A graphic scaled to nothing on an axis has no area to take the pointer.
+                    if (rt.LossyScale.x == 0 || rt.LossyScale.y == 0) continue;
                     Vector3 local = rt.InverseTransformPoint(new Vector3(world.x, world.y, rt.position.z));
                     if (rt.LocalRect.Contains(local)) best = go;
                 }

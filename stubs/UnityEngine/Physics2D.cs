@@ -28,6 +28,9 @@ namespace UnityEngine
 
         internal override bool Contains(Vector2 point)
         {
+            // A box shrunk to nothing on an axis holds no point.
+            Vector3 scale = transform.LossyScale;
+            if (scale.x == 0 || scale.y == 0) return false;
             Vector3 local = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
             return System.Math.Abs(local.x) <= m_Size.x / 2 && System.Math.Abs(local.y) <= m_Size.y / 2;
         }

@@ -78,8 +78,13 @@ namespace UnityEngine.UI
 
         void IPointerClickHandler.OnPointerClick(PointerEventData eventData)
         {
-            // In a group (which cannot be switched off), tapping the toggle that is on leaves it on.
-            if (m_IsOn && m_Group != null) return;
+            // In a group (which cannot be switched off), tapping the toggle that is on leaves it on
+            // and, as Unity's does, reports it again.
+            if (m_IsOn && m_Group != null)
+            {
+                onValueChanged.Invoke(true);
+                return;
+            }
             isOn = !isOn;
         }
     }
