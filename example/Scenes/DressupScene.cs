@@ -199,6 +199,7 @@ namespace Example
             popup.m_OkBtn = B.Button(c, "BtnOk", 150, -450, popup, "OnOkPressed").transform;
             B.Button(c, "BtnClear", -150, -450, popup, "ClearAll");
             popup.m_CloseBtn = B.Button(c, "BtnClose", 260, 400, popup, "ClosePopup").transform;
+            // The hint shows while the popup opens; the first bar to come in takes it away.
             popup.handTip = Hand(c);
             popup.handTip.gameObject.SetActive(true);
             return popup.gameObject;
