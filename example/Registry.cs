@@ -18,6 +18,7 @@ namespace Example
             CureScene.Register();
             MatchClothScene.Register();
             MakeupScene.Register();
+            DressupScene.Register();
             DecoNotebookScene.Register();
             BoxingScene.Register();
             DiningRoomScene.Register();
