@@ -7,8 +7,8 @@ namespace JALTARIO
 {
     /// <summary>
     /// Drags a tool's picture (dragTarget) with the finger. While dragged the picture lies on top
-    /// of the UI; BackPosition tweens it back to its rest spot under prevParent and then raises
-    /// OnTweenOverAction. Disabling the component stops the drag where it is.
+    /// of the UI; BackPosition tweens it back under prevParent to where the drag began and then
+    /// raises OnTweenOverAction. Disabling the component stops the drag where it is.
     /// </summary>
     public class UGUIDrag : BaseTool, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
@@ -24,6 +24,7 @@ namespace JALTARIO
         Vector3 m_RestScale;
         Quaternion m_RestRotation;
         bool m_Dragging;
+        bool m_Returning;
 
         public bool IsDragging
         {
@@ -54,6 +55,12 @@ namespace JALTARIO
                 return;
             }
             m_Dragging = true;
+            // A picture caught on its way back keeps the spot it was going to.
+            if (!m_Returning)
+            {
+                m_RestPosition = dragTarget.localPosition;
+            }
+            m_Returning = false;
             dragTarget.DOKill();
             // The picture is lifted to the top of the UI so it shows above everything it crosses;
             // the UI ends at the last RectTransform, as the page holding the canvas has none.
@@ -110,8 +117,10 @@ namespace JALTARIO
             {
                 dragTarget.SetParent(prevParent);
             }
+            m_Returning = true;
             dragTarget.DOLocalMove(m_RestPosition, 0.3f).OnComplete(() =>
             {
+                m_Returning = false;
                 if (OnTweenOverAction != null)
                 {
                     OnTweenOverAction(this);
