@@ -28,15 +28,9 @@ namespace Game.Tests
             EngineHost.Wait(2.5f);
         }
 
-        static void Drag(string tool, string target, float wait = 1)
+        static new void Drag(string tool, string target, float wait = 1)
         {
             EngineHost.Drag(Find(tool), Find(target));
-            EngineHost.Wait(wait);
-        }
-
-        static void Click(string path, float wait = 0)
-        {
-            EngineHost.Click(Find(path));
             EngineHost.Wait(wait);
         }
 

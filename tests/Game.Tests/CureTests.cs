@@ -18,7 +18,6 @@ namespace Game.Tests
         static string Dialog => Find("[DialogManager]/Dialog/Bubble/Text").GetComponent<Text>().text;
 
         static void Drag(string from, string to, int frames = 12) => EngineHost.Drag(Find(from), Find(to), frames);
-        static void Click(string path) => EngineHost.Click(Find(path));
         static bool Shown(string path) => EngineHost.Find(path) != null && Find(path).activeInHierarchy;
         static bool Played(string sound) => EngineHost.AudioLog.Any(s => s.EndsWith(" " + sound));
         static string Picture(string path) => EngineHost.Describe(Find(path));

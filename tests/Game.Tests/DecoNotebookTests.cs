@@ -33,18 +33,6 @@ namespace Game.Tests
             EngineHost.Wait(wait);
         }
 
-        static void Drag(string from, string to, float wait)
-        {
-            EngineHost.Drag(Find(from), Find(to));
-            EngineHost.Wait(wait);
-        }
-
-        static void Click(string path, float wait = 0)
-        {
-            EngineHost.Click(Find(path));
-            EngineHost.Wait(wait);
-        }
-
         // Word k is traced by pencil Tool1, Tool6..Tool11 and decorated by sticker Tool2, Tool12..Tool17.
         static void Trace(int k) => Drop("Tool" + (k == 1 ? 1 : k + 4), "Word_" + k + "/Trace", 1);
 

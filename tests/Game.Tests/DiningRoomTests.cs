@@ -19,18 +19,6 @@ namespace Game.Tests
         static string Look(string path) => EngineHost.Describe(Find(path));
         static int Popups(string name) => EngineHost.Roots.Sum(r => r.transform.GetComponentsInChildren<Transform>(true).Count(t => t.name == name + "(Clone)"));
 
-        static void Click(string path, float wait = 0)
-        {
-            EngineHost.Click(Find(path));
-            EngineHost.Wait(wait);
-        }
-
-        static void Drag(string from, string to, float wait = 0)
-        {
-            EngineHost.Drag(Find(from), Find(to));
-            EngineHost.Wait(wait);
-        }
-
         /// <summary>Pressed on from, brought onto to and held there for some frames, then let go.</summary>
         static void Hold(string from, string to, int frames)
         {

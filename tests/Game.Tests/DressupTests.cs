@@ -36,18 +36,6 @@ namespace Game.Tests
             EngineHost.Wait(3);
         }
 
-        static void Click(string path, float wait = 0)
-        {
-            EngineHost.Click(Find(path));
-            EngineHost.Wait(wait);
-        }
-
-        static void Drag(string from, string to, float wait)
-        {
-            EngineHost.Drag(Find(from), Find(to));
-            EngineHost.Wait(wait);
-        }
-
         static void Tool(int n, string target, float wait) => Drag(Bar + "Tool" + n + "/Image", Girl + target, wait);
 
         static void Step1() => Tool(1, "HairTarget", 4);

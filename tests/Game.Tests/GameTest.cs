@@ -40,6 +40,20 @@ namespace Game.Tests
             if (Directory.Exists(m_Data)) Directory.Delete(m_Data, true);
         }
 
+        /// <summary>A tap on the object, then the game runs wait seconds.</summary>
+        protected static void Click(string path, float wait = 0)
+        {
+            EngineHost.Click(Find(path));
+            EngineHost.Wait(wait);
+        }
+
+        /// <summary>A drag from the object onto the target, then the game runs wait seconds.</summary>
+        protected static void Drag(string from, string to, float wait = 0)
+        {
+            EngineHost.Drag(Find(from), Find(to));
+            EngineHost.Wait(wait);
+        }
+
         protected static GameObject Find(string path) => EngineHost.Find(path) ?? throw new Exception("no object " + path);
     }
 }

@@ -26,18 +26,6 @@ namespace Game.Tests
             EngineHost.Wait(8);
         }
 
-        static void Click(string path, float wait = 0)
-        {
-            EngineHost.Click(Find(path));
-            EngineHost.Wait(wait);
-        }
-
-        static void Drop(string tool, string target, float wait)
-        {
-            EngineHost.Drag(Find(tool), Find(target));
-            EngineHost.Wait(wait);
-        }
-
         /// <summary>A tool brought onto the target and held there for some frames, as a comb or a tissue is rubbed.</summary>
         static void Rub(string tool, string target, int frames)
         {
@@ -59,23 +47,23 @@ namespace Game.Tests
         /// <summary>The coffee with a straw only (OK shows once a straw is in), drunk.</summary>
         static void DrinkCoffee()
         {
-            Drop(Bar + "Tool1/Image", "MakeupPage/View/Container/Cup", 1);
+            Drag(Bar + "Tool1/Image", "MakeupPage/View/Container/Cup", 1);
             Click(Coffee + "TabStraw", 1.2f);
             Click(Coffee + "ScrollBar/Content/StrawIcons/Item_1");
             Click(Coffee + "BtnOk", 4);
         }
 
-        static void EatDoughnut() => Drop(Bar + "Tool2/Image", Role + "Mouth", 2.5f);
+        static void EatDoughnut() => Drag(Bar + "Tool2/Image", Role + "Mouth", 2.5f);
 
         static void Comb(int frames) => Rub(Bar + "Tool3/Image", Role + "Hair", frames);
 
         static void CloseSuckerBar()
         {
-            Drop(Bar + "Tool6/Image", Role + "Head", 2.5f);
+            Drag(Bar + "Tool6/Image", Role + "Head", 2.5f);
             Click(Ui + "SecondBar/BtnClose", 2);
         }
 
-        static void PaintLips() => Drop(Bar + "Tool4/Image", Role + "Lips", 3);
+        static void PaintLips() => Drag(Bar + "Tool4/Image", Role + "Lips", 3);
 
         /// <summary>Steps 1 to 4 by their shortest ways; the photo button comes up.</summary>
         static void FourSteps()
@@ -122,7 +110,7 @@ namespace Game.Tests
         public void TheDecoratedCoffeeGoesToHerHandSheDrinksItAndStep1IsDone()
         {
             Begin();
-            Drop(Bar + "Tool1/Image", "MakeupPage/View/Container/Cup", 1);
+            Drag(Bar + "Tool1/Image", "MakeupPage/View/Container/Cup", 1);
             Assert.False(On(Coffee + "BtnOk"));
             Click(Coffee + "ScrollBar/Content/CreamIcons/Item_2");
             Click(Coffee + "TabSprinkle", 1.2f);
@@ -154,13 +142,13 @@ namespace Game.Tests
         {
             Begin();
             // Closed without OK, the cup is not drunk.
-            Drop(Bar + "Tool1/Image", "MakeupPage/View/Container/Cup", 1);
+            Drag(Bar + "Tool1/Image", "MakeupPage/View/Container/Cup", 1);
             Click(Coffee + "ScrollBar/Content/CreamIcons/Item_1");
             Click(Coffee + "BtnClose", 1);
             Assert.False(On(Role + "Coffee"));
             Assert.False(Page.STEP_1);
 
-            Drop(Bar + "Tool1/Image", "MakeupPage/View/Container/Cup", 1);
+            Drag(Bar + "Tool1/Image", "MakeupPage/View/Container/Cup", 1);
             Click(Coffee + "ScrollBar/Content/CreamIcons/Item_3");
             Click(Coffee + "BtnClear");
             Assert.False(On(Coffee + "Cup/Cream"));
@@ -181,7 +169,7 @@ namespace Game.Tests
         public void SheEatsTheDoughnutStep2IsDoneAndTheDoughnutComesBack()
         {
             Begin();
-            Drop(Bar + "Tool2/Image", Role + "Mouth", 0.5f);
+            Drag(Bar + "Tool2/Image", Role + "Mouth", 0.5f);
             Assert.False(On(Ui + "Image"));
             Assert.Contains("state=doughnut", EngineHost.Describe(Find(Role.TrimEnd('/'))));
             EngineHost.Wait(2);
@@ -215,7 +203,7 @@ namespace Game.Tests
         public void TheSuckerBarOpensFromTheHeadAndClosingItDoesTheHair()
         {
             Begin();
-            Drop(Bar + "Tool6/Image", Role + "Head", 2.5f);
+            Drag(Bar + "Tool6/Image", Role + "Head", 2.5f);
             string icons = Ui + "SecondBar/ScrollBar/Viewport/Content/SuckerIcons/";
             Assert.True(On(icons.TrimEnd('/')));
             Assert.Equal(85, X(Ui + "SecondBar"));
@@ -263,10 +251,10 @@ namespace Game.Tests
             Click(Ui + "BtnRing", 1);
             Rub(Ring + "Cloth", Ring + "Tarnish/Collider", 100);
             Assert.Equal(0, Find(Ring + "Tarnish").GetComponent<Image>().color.a);
-            Drop(Ring + "Hammer", Ring + "Band", 10);
+            Drag(Ring + "Hammer", Ring + "Band", 10);
             Assert.Equal("ring2", Find(Ring + "Ring").GetComponent<Image>().sprite.name);
             Assert.Equal(15, Played("Level_Makeup/hit"));
-            Drop(Ring + "Screwdriver", Ring + "Stone", 5);
+            Drag(Ring + "Screwdriver", Ring + "Stone", 5);
             Assert.Null(EngineHost.Find(Ui + "MakeRingPopup(Clone)"));
             Assert.True(Page.STEP_4);
             Assert.False(Page.STEP_3);
@@ -284,8 +272,8 @@ namespace Game.Tests
             EngineHost.Wait(1);
             string ring = "CurePage/UI/MakeRingPopup(Clone)/Container/";
             Rub(ring + "Cloth", ring + "Tarnish/Collider", 100);
-            Drop(ring + "Hammer", ring + "Band", 10);
-            Drop(ring + "Screwdriver", ring + "Stone", 5);
+            Drag(ring + "Hammer", ring + "Band", 10);
+            Drag(ring + "Screwdriver", ring + "Stone", 5);
             Assert.Null(EngineHost.Find("CurePage/UI/MakeRingPopup(Clone)"));
             Assert.Contains("plays=3", EngineHost.Describe(Find("CurePage/QuanpingSmallParticle")));
             Assert.Equal(0, BlockLayer.Count);
