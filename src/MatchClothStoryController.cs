@@ -22,7 +22,8 @@ namespace JALTARIO
         }
 
         /// <summary>
-        /// About 8 s: the two opening lines, then a white flash hands over to the level's view.
+        /// About 8 s: the two opening lines, then a white flash hands over to the level's view and its
+        /// match-cloth game.
         /// </summary>
         public IEnumerator StartLevelStartStoryAnim()
         {
@@ -30,6 +31,7 @@ namespace JALTARIO
             yield return PlayDialogs(0, 1);
             MatchClothPageManager page = MatchClothPageManager.Instance;
             page.StartCoroutine(page.uiController.FlashWhiteScreen(0, 1));
+            page.ShowMatchClothPopup();
             // Last, because it stops this coroutine.
             gameObject.SetActive(false);
         }

@@ -55,11 +55,9 @@ namespace JALTARIO
             btnHome.DOScale(Vector3.zero, 0.2f);
         }
 
-        /// <summary>
-        /// The match-cloth popup itself is not part of these scripts, so nothing opens here.
-        /// </summary>
         public void ShowMatchClothPopup()
         {
+            BasePopUp.Show<MatchClothPopup>("MatchClothPopup", null, null);
         }
     }
 }

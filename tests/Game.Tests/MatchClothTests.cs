@@ -39,16 +39,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheEndStoryLeadsToTheLevelEndWhichOpensDayThreeAndTheReward()
+        public void BehindTheLockTheStoryOpensTheGameWhosePairsFinishTheDay()
         {
+            const string game = "MatchClothPage/UI/MatchClothPopup(Clone)/Container/";
             EngineHost.LoadScene("MatchCloth");
             EngineHost.Wait(1);
+            Click("MatchClothPage/UI/IapPopUp(Clone)/Container/BtnClose", 1);
             MatchClothPageManager page = MatchClothPageManager.Instance;
-            page.StartCoroutine(page.StartEndStory());
-            EngineHost.Wait(4.5f);
-            Assert.False(Find("MatchClothPage/View").activeSelf);
-            Assert.Equal("The boss loved my matches!", Dialog);
-            EngineHost.Wait(12);
+            page.StartCoroutine(page.StartStartStory());
+            EngineHost.Wait(11);
+            Assert.False(Find("MatchClothPage/Story").activeSelf);
+            Vector3 top = Find(game + "Top0/DragTarget").transform.position;
+            Drag(game + "Top0", game + "Bottom6", 1);
+            Assert.Equal(top, Find(game + "Top0/DragTarget").transform.position);
+            Assert.False(page.STEP_1 || page.STEP_2);
+            for (int i = 0; i < 5; i++)
+            {
+                Drag(game + "Top" + i, game + "Bottom" + (i + 5));
+            }
+            Assert.True(page.STEP_1 && page.STEP_2 && page.STEP_3 && page.STEP_4 && page.STEP_5);
+            EngineHost.Wait(3.5f);
+            Assert.Null(EngineHost.Find("MatchClothPage/UI/MatchClothPopup(Clone)"));
             Assert.Equal(3, UnlockManager.instance.GetUnlockMapLevel());
             Assert.Equal(3, (int)BasePageManager.sharedData["UnlockedMap"]);
             Assert.NotNull(EngineHost.Find("MatchClothPage/UI/PresentPopup(Clone)"));
