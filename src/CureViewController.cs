@@ -833,7 +833,7 @@ namespace JALTARIO
             m_PathPoint.SetParent(m_Container);
             m_PathPoint.transform.localScale = Vector3.one;
             m_PathPoint.transform.localPosition = Vector3.zero;
-
+            _popup.onCloseEvent.AddListener(DestoryPathPoint);
         }
 
         public void DestoryPathPoint()

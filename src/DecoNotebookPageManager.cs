@@ -54,7 +54,7 @@ namespace JALTARIO
             intro.StartIntro();
             intro.onCloseEvent.AddListener(() =>
             {
-                viewController.StartGame();
+                StartCoroutine(viewController.StartGameAnim());
             });
         }
 

@@ -54,6 +54,7 @@ namespace JALTARIO
 
         public void OnOkClick()
         {
+            m_OkBtn.gameObject.SetActive(false);
             Close();
             AudioManager.Instance.PlaySoundEffect("JALTARIO/Level_DiningRoom/delicious");
             onCloseEvent.AddListener(() =>

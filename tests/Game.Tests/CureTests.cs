@@ -330,8 +330,11 @@ namespace Game.Tests
         public void TheStarIsDrawnPointToPointAndTheLastPointFinishesTheStarGame()
         {
             Open();
-            Click("CurePage/UI/SideBar/BtnStar");
-            EngineHost.Wait(1.5f);
+            // A star game closed unfinished takes its path with it.
+            Click("CurePage/UI/SideBar/BtnStar", 1.5f);
+            Click("CurePage/UI/StarGamePopup(Clone)/Container/BtnClose", 1);
+            Click("CurePage/UI/SideBar/BtnStar", 1.5f);
+            Assert.Single(Find(Scene.TrimEnd('/')).transform.GetComponentsInChildren<StarPath>());
             const string star = Scene + "StarPath(Clone)/";
             PathPoint first = Find(star + "Point0").GetComponent<PathPoint>();
             // A stroke that misses the next point is taken back on release.
@@ -348,7 +351,7 @@ namespace Game.Tests
             EngineHost.Wait(3);
             Assert.Null(EngineHost.Find("CurePage/UI/StarGamePopup(Clone)"));
             Assert.Equal(0, BlockLayer.Count);
-            Assert.True(Shown(star + "Point4/Line"));
+            Assert.Null(EngineHost.Find(Scene + "StarPath(Clone)"));
         }
 
         [Fact]

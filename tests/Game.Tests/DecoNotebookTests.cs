@@ -79,7 +79,7 @@ namespace Game.Tests
             Assert.Null(EngineHost.Find("DecoNotebookPage/UI/IntroPopup(Clone)"));
             Assert.Equal(85, ((RectTransform)Find(Bar.TrimEnd('/')).transform).anchoredPosition.x);
             Assert.Equal(0, ((RectTransform)Find(Bar + "Tool1").transform).anchoredPosition.x);
-            Assert.Equal(1, Played("Level_Party/decoit"));
+            Assert.Equal(1, Played("Level_DecoNotebook/bgm (loop)"));
             Assert.Equal(0, BlockLayer.Count);
             Assert.True(Open(1));
             Assert.False(Open(2) || Open(3) || Open(4) || Open(5));

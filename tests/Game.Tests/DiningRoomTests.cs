@@ -257,8 +257,11 @@ namespace Game.Tests
             Click(Cake + "Topping3");
             Assert.True(Shown(Cake + "BtnOk"));
             Assert.False(Shown(Cake + "BtnClose"));
+            // A second tap while the popup closes hands the cupcake over only once.
+            Click(Cake + "BtnOk");
             Click(Cake + "BtnOk", 1);
             Assert.True(Page.STEP_5);
+            Assert.Single(EngineHost.AudioLog, s => s.Contains("UI/magic"));
             Transform cake = Find(Room + "Cupcake/Cupcake").transform;
             Assert.Equal(new Vector3(0, 0.51f, 0), cake.localPosition);
             Assert.Equal(Vector3.one * 0.5f, cake.localScale);
