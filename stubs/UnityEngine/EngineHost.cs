@@ -127,18 +127,25 @@ namespace UnityEngine
 
         public static IEnumerable<GameObject> Roots => Engine.s_Roots.ToArray();
 
-        /// <summary>An object by its scene path, "Root/Child/...", inactive ones included; the first root of that name.</summary>
-        public static GameObject Find(string path)
+        /// <summary>
+        /// An object by its scene path, "Root/Child/...", inactive ones included. Where several at
+        /// a step share the name, the first that a tap can reach (active, not scaled to zero) goes
+        /// first, then the others in order.
+        /// </summary>
+        public static GameObject Find(string path) => Find(Engine.s_Roots.Select(r => r.transform).ToArray(), path.Split('/'), 0)?.gameObject;
+
+        static Transform Find(IEnumerable<Transform> level, string[] names, int step)
         {
-            string[] parts = path.Split(new[] { '/' }, 2);
-            foreach (GameObject root in Engine.s_Roots.ToArray())
+            Transform[] named = level.Where(t => t.gameObject.m_Name == names[step] && !t.gameObject.m_Destroyed).ToArray();
+            foreach (Transform t in named.Where(Reachable).Concat(named.Where(t => !Reachable(t))))
             {
-                if (root.m_Name != parts[0] || root.m_Destroyed) continue;
-                Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
-                if (t != null) return t.gameObject;
+                Transform found = step == names.Length - 1 ? t : Find(t.m_Children.ToArray(), names, step + 1);
+                if (found != null) return found;
             }
             return null;
         }
+
+        static bool Reachable(Transform t) => t.gameObject.activeInHierarchy && t.LossyScale.x != 0 && t.LossyScale.y != 0;
 
         public static string PathOf(GameObject go) => go.transform.m_Parent == null ? go.m_Name : PathOf(go.transform.m_Parent.gameObject) + "/" + go.m_Name;
 

@@ -156,9 +156,10 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        /// <summary>The topmost graphic that takes the pointer at this screen point.</summary>
+        /// <summary>The topmost graphic that takes the pointer at this screen point; none off the screen.</summary>
         internal static GameObject Raycast(Vector2 screen)
         {
+            if (!Screen.Contains(screen)) return null;
             Camera cam = Camera.main;
             Vector3 world = cam != null ? cam.ScreenToWorldPoint(screen) : new Vector3((screen.x - Screen.width / 2f) / 100, (screen.y - Screen.height / 2f) / 100, 0);
             GameObject best = null;

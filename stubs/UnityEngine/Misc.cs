@@ -35,8 +35,20 @@ namespace UnityEngine
         public static int touchCount => 0;
         public static Touch[] touches => Array.Empty<Touch>();
 
-        internal static void Press() { s_Held = true; s_PendingDown = true; }
-        internal static void Release() { s_Held = false; s_PendingUp = true; }
+        // A touch off the screen does not exist, nor does its release.
+        internal static void Press()
+        {
+            if (!Screen.Contains(s_Position)) return;
+            s_Held = true;
+            s_PendingDown = true;
+        }
+
+        internal static void Release()
+        {
+            if (!s_Held) return;
+            s_Held = false;
+            s_PendingUp = true;
+        }
 
         internal static void BeginFrame()
         {
@@ -58,13 +70,15 @@ namespace UnityEngine
     {
         public static int width => 768;
         public static int height => 1136;
+
+        internal static bool Contains(Vector2 p) => p.x >= 0 && p.y >= 0 && p.x <= width && p.y <= height;
     }
 
     public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {
-        internal static string s_DataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JALTARIO");
+        internal static string s_DataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "JALTARIO");
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate { get; set; } = -1;
         public static string persistentDataPath => s_DataPath;

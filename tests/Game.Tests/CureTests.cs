@@ -154,17 +154,16 @@ namespace Game.Tests
             Assert.Same(Find(Bar + "Tool3").transform, comb.parent);
             Assert.Null(EngineHost.Find("CurePage/UI/CombHairPopup(Clone)"));
 
-            // Tool 6 shows in tool 1's place while the mud waits for its tap, and feeds the girl.
             WipeTheMud();
-            Drag(Bar + "Tool6", Role + "Mouth");
-            EngineHost.Wait(2);
-            Assert.True(Page.STEP_2);
-            Assert.Contains("state=sandwich", Picture(Role.TrimEnd('/')));
-            Assert.False(Shown(Bar + "Tool6"));
+            Click(Scene + "Dirt/TouchTips", 1.5f);
+            Assert.True(Page.STEP_1);
             Assert.False(Find(Bar + "Tool3").GetComponent<UGUIDrag>().enabled);
 
-            Click(Scene + "Dirt/TouchTips");
-            EngineHost.Wait(1.5f);
+            foreach (string knee in new[] { "Knee_1", "Knee_2" })
+            {
+                Drag(Bar + "Tool2", Role + knee + "/Collider", 2.5f);
+                Click("CurePage/UI/SecondBar/BtnClose", 1.5f);
+            }
             Assert.True(Find(Bar + "Tool3").GetComponent<UGUIDrag>().enabled);
             Assert.True(Find(Bar + "Tool4").GetComponent<UGUIDrag>().enabled);
             Assert.Equal(1f, Find("CurePage/UI/FirstBar/Circle/Image4").GetComponent<Image>().color.r);
