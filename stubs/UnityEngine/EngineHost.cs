@@ -129,7 +129,8 @@ namespace UnityEngine
 
         /// <summary>
         /// An object by its scene path, "Root/Child/...", inactive ones included. Where several at
-        /// a step share the name, the first that a tap can reach (active, not scaled to zero) goes
+        /// a step share the name, the first that a tap can reach (active, on the screen, not scaled
+        /// to zero) goes
         /// first, then the others in order.
         /// </summary>
         public static GameObject Find(string path) => Find(Engine.s_Roots.Select(r => r.transform).ToArray(), path.Split('/'), 0)?.gameObject;
@@ -145,7 +146,7 @@ namespace UnityEngine
             return null;
         }
 
-        static bool Reachable(Transform t) => t.gameObject.activeInHierarchy && t.LossyScale.x != 0 && t.LossyScale.y != 0;
+        static bool Reachable(Transform t) => t.gameObject.activeInHierarchy && t.LossyScale.x != 0 && t.LossyScale.y != 0 && Screen.Contains(ScreenPoint(t.gameObject));
 
         public static string PathOf(GameObject go) => go.transform.m_Parent == null ? go.m_Name : PathOf(go.transform.m_Parent.gameObject) + "/" + go.m_Name;
 
