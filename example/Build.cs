@@ -78,6 +78,14 @@ namespace Example
             return c;
         }
 
+        /// <summary>Anchors a UI object at a point of its parent, (0, 0) the bottom left.</summary>
+        public static RectTransform Anchor(Component c, float x, float y)
+        {
+            var rt = (RectTransform)c.transform;
+            EngineHost.Layout(rt, new Vector2(x, y), new Vector2(x, y), new Vector2(0.5f, 0.5f));
+            return rt;
+        }
+
         /// <summary>A world object at a local position in units.</summary>
         public static Transform Go(Transform parent, string name, float x = 0, float y = 0)
         {

@@ -122,7 +122,7 @@ namespace Example
 
             // The plate with the sticker for the bag, below the screen until the bag hangs.
             RectTransform plate = (RectTransform)B.Image(ui, "Plate", 0, -200, 500, 200).transform;
-            EngineHost.Layout(plate, new Vector2(0.5f, 0), new Vector2(0.5f, 0), new Vector2(0.5f, 0.5f));
+            B.Anchor(plate, 0.5f, 0);
             B.Wire(B.DragTool(plate, "Sticker", 0, 0, bagFront).onHover, game, "OnShaBaoDecoHover");
             controller.m_Plate = plate;
 
@@ -315,17 +315,13 @@ namespace Example
         /// <summary>A bar at the left edge, at x when hidden.</summary>
         static RectTransform Bar(Transform ui, string name, float x)
         {
-            RectTransform bar = B.Ui(ui, name, x, 0, 170, 1000);
-            EngineHost.Layout(bar, new Vector2(0, 0.5f), new Vector2(0, 0.5f), new Vector2(0.5f, 0.5f));
-            return bar;
+            return B.Anchor(B.Ui(ui, name, x, 0, 170, 1000), 0, 0.5f);
         }
 
         /// <summary>A top button at the left (0) or right (1) corner.</summary>
         static RectTransform Corner(Transform ui, string name, float side, float x, float y)
         {
-            RectTransform button = (RectTransform)B.Image(ui, name, x, y).transform;
-            EngineHost.Layout(button, new Vector2(side, 1), new Vector2(side, 1), new Vector2(0.5f, 0.5f));
-            return button;
+            return B.Anchor(B.Image(ui, name, x, y), side, 1);
         }
 
         /// <summary>A button at scale 0 that takes no taps until shown.</summary>

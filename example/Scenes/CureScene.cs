@@ -93,7 +93,7 @@ namespace Example
             controller.btnStore = TopButton(ui, "BtnStore", new Vector2(1, 1), -80);
 
             // The first bar, off screen at x -90 until ShowUI: child 0 the rings, then tools 1 to 6.
-            RectTransform bar = controller.firstBar = Left(Example.Build.Ui(ui, "FirstBar", -90, 0, 150, 980));
+            RectTransform bar = controller.firstBar = Example.Build.Anchor(Example.Build.Ui(ui, "FirstBar", -90, 0, 150, 980), 0, 0.5f);
             RectTransform rings = Example.Build.Ui(bar, "Circle", 0, 0, 150, 980);
             Collider2D[][] targets = { new[] { dirtTarget }, new[] { knee1, knee2 }, new[] { hair }, new[] { shoes }, new[] { lamp }, new[] { mouth } };
             string[] names = { "Tool1", "Tool2", "Tool3", "Tool4", "Tool5", "Tool6" };
@@ -114,7 +114,7 @@ namespace Example
             bar.Find("Tool6").gameObject.SetActive(false);
 
             // The second bar holds one deco bar at a time: the bandaid colours, two of them paid.
-            RectTransform second = controller.secondBar = Left(Example.Build.Ui(ui, "SecondBar", -120, 0, 150, 820));
+            RectTransform second = controller.secondBar = Example.Build.Anchor(Example.Build.Ui(ui, "SecondBar", -120, 0, 150, 820), 0, 0.5f);
             Example.Build.Ui(Example.Build.Ui(Example.Build.Ui(second, "ScrollBar", 0, 40, 150, 720), "Viewport", 0, 0, 150, 720), "Content", 0, 0, 150, 720);
             Example.Build.Button(second, "BtnClose", 0, -370, controller, "HideSecondBar", true);
             RectTransform bandaids = Example.Build.Ui(ui, "BandaidBar", 2000, 2000, 140, 700);
@@ -137,7 +137,7 @@ namespace Example
 
             // The level's other games and its check-list, at the right edge.
             RectTransform side = Example.Build.Ui(ui, "SideBar", -80, 0, 140, 600);
-            EngineHost.Layout(side, new Vector2(1, 0.5f), new Vector2(1, 0.5f), new Vector2(0.5f, 0.5f));
+            Example.Build.Anchor(side, 1, 0.5f);
             SelfButton(side, "BtnChecklist", 210, controller, "ShowChecklistPopup");
             SelfButton(side, "BtnScarf", 70, controller, "ShowActionGamePopup");
             SelfButton(side, "BtnStar", -70, view, "LoadStarPath");
@@ -182,18 +182,10 @@ namespace Example
             Example.Build.Wire(tool.onHover, view, "OnCupHover");
         }
 
-        static RectTransform Left(RectTransform rt)
-        {
-            EngineHost.Layout(rt, new Vector2(0, 0.5f), new Vector2(0, 0.5f), new Vector2(0.5f, 0.5f));
-            return rt;
-        }
-
         /// <summary>A button anchored at the top, waiting above the screen for ShowTopButton.</summary>
         static RectTransform TopButton(RectTransform ui, string name, Vector2 anchor, float x)
         {
-            RectTransform button = (RectTransform)Example.Build.Image(ui, name, x, 100).transform;
-            EngineHost.Layout(button, anchor, anchor, new Vector2(0.5f, 0.5f));
-            return button;
+            return Example.Build.Anchor(Example.Build.Image(ui, name, x, 100), anchor.x, anchor.y);
         }
 
         /// <summary>A button whose click passes itself, as the Show methods take the button they open from.</summary>

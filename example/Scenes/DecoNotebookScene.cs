@@ -135,17 +135,13 @@ namespace Example
 
         static RectTransform Side(Transform ui, string name, float x)
         {
-            RectTransform side = Build.Ui(ui, name, x, 0, 150, 1000);
-            EngineHost.Layout(side, new Vector2(0, 0.5f), new Vector2(0, 0.5f), new Vector2(0.5f, 0.5f));
-            return side;
+            return Build.Anchor(Build.Ui(ui, name, x, 0, 150, 1000), 0, 0.5f);
         }
 
         /// <summary>A button at a top corner (0 left, 1 right).</summary>
         static RectTransform Corner(Transform ui, string name, float side, float x, float y)
         {
-            RectTransform button = Rt(Build.Image(ui, name, x, y, 100, 100, Art + name + ".png"));
-            EngineHost.Layout(button, new Vector2(side, 1), new Vector2(side, 1), new Vector2(0.5f, 0.5f));
-            return button;
+            return Build.Anchor(Build.Image(ui, name, x, y, 100, 100, Art + name + ".png"), side, 1);
         }
 
         static RectTransform Rt(Component c) => (RectTransform)c.transform;

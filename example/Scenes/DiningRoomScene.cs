@@ -149,16 +149,12 @@ namespace Example
         /// <summary>A button anchored at a corner (side 0 left, 1 right; top 1, bottom 0), placed off the anchor.</summary>
         static RectTransform Anchored(Transform ui, string name, float side, float top, float x, float y)
         {
-            RectTransform rt = (RectTransform)B.Image(ui, name, x, y, 100, 100, Art + "UI/" + name + ".png").transform;
-            EngineHost.Layout(rt, new Vector2(side, top), new Vector2(side, top), new Vector2(0.5f, 0.5f));
-            return rt;
+            return B.Anchor(B.Image(ui, name, x, y, 100, 100, Art + "UI/" + name + ".png"), side, top);
         }
 
         static RectTransform Side(Transform ui, string name, float side, float x, float w, float h)
         {
-            RectTransform rt = B.Ui(ui, name, x, 0, w, h);
-            EngineHost.Layout(rt, new Vector2(side, 0.5f), new Vector2(side, 0.5f), new Vector2(0.5f, 0.5f));
-            return rt;
+            return B.Anchor(B.Ui(ui, name, x, 0, w, h), side, 0.5f);
         }
 
         /// <summary>A button whose click passes itself, as the Show methods take the button they open from.</summary>

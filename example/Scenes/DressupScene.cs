@@ -50,7 +50,7 @@ namespace Example
             story.m_CustomMaterialInfoList = new CustomMaterialInfo[0];
             RectTransform storyUi = B.Overlay("UI", 0);
             storyUi.SetParent(story.transform);
-            story.btnSkip = Anchor(B.Button(storyUi, "BtnSkip", -90, 90, story, "OnClickSkip").Hide(), 1, 0);
+            story.btnSkip = B.Anchor(B.Button(storyUi, "BtnSkip", -90, 90, story, "OnClickSkip").Hide(), 1, 0);
 
             // The dress-up view, shown once the story is over; the girl waits left of the screen.
             DressupGameViewController game = B.Go(page.transform, "Game").Add<DressupGameViewController>();
@@ -105,14 +105,14 @@ namespace Example
             RectTransform ui = B.Canvas();
             ui.SetParent(page.transform);
             DressupUIController controller = page.uiController = ui.Add<DressupUIController>();
-            controller.btnHome = Anchor(B.Image(ui, "BtnHome", 80, 100), 0, 1);
-            controller.btnMoregame = Anchor(B.Image(ui, "BtnMoregame", 80, 100), 0, 1);
-            controller.btnStore = Anchor(B.Image(ui, "BtnStore", -80, 100), 1, 1);
-            controller.btnProgress = Anchor(B.Image(ui, "BtnProgress", 78, -170), 1, 1);
+            controller.btnHome = B.Anchor(B.Image(ui, "BtnHome", 80, 100), 0, 1);
+            controller.btnMoregame = B.Anchor(B.Image(ui, "BtnMoregame", 80, 100), 0, 1);
+            controller.btnStore = B.Anchor(B.Image(ui, "BtnStore", -80, 100), 1, 1);
+            controller.btnProgress = B.Anchor(B.Image(ui, "BtnProgress", 78, -170), 1, 1);
             B.Wire(controller.btnProgress.Add<Button>().onClick, controller, "ShowProgressPopup", controller.btnProgress);
 
             // The tool bar, off screen at x -90 until ShowUI: child 0 the rings, then Tool1 to Tool6.
-            RectTransform bar = controller.firstBar = Anchor(B.Ui(ui, "FirstBar", -90, 0, 170, 980), 0, 0.5f);
+            RectTransform bar = controller.firstBar = B.Anchor(B.Ui(ui, "FirstBar", -90, 0, 170, 980), 0, 0.5f);
             RectTransform rings = B.Ui(bar, "Circle", 0, 0, 170, 980);
             for (int i = 1; i <= 6; i++)
             {
@@ -129,7 +129,7 @@ namespace Example
             Particle(bar.Find("Tool1/Image"), "Particle");
 
             // The second bar, for the sucker icons of tool 6.
-            RectTransform second = controller.secondBar = Anchor(B.Ui(ui, "SecondBar", -120, 0, 170, 980), 0, 0.5f);
+            RectTransform second = controller.secondBar = B.Anchor(B.Ui(ui, "SecondBar", -120, 0, 170, 980), 0, 0.5f);
             B.Ui(B.Ui(B.Ui(second, "ScrollBar", 0, 40, 170, 800), "Viewport", 0, 0, 170, 800), "Content", 0, 0, 170, 800);
             B.Button(second, "BtnClose", 0, -430, controller, "HideSecondBar");
             RectTransform suckers = controller.m_SuckerIcons = B.Ui(ui, "SuckerIcons", 2000, 2000, 150, 600);
@@ -141,7 +141,7 @@ namespace Example
             }
 
             // The photo game's five lights at the left edge, off screen until it plays.
-            RectTransform lights = controller.m_TakePhptpGameProgressBarRoot = Anchor(B.Ui(ui, "PhotoProgress", -60, 0, 80, 560), 0, 0.5f);
+            RectTransform lights = controller.m_TakePhptpGameProgressBarRoot = B.Anchor(B.Ui(ui, "PhotoProgress", -60, 0, 80, 560), 0, 0.5f);
             Image lightsBg = B.Stretch(B.Image(lights, "Bg"));
             lightsBg.raycastTarget = false;
             controller.m_ImageList = new[] { new ImageInfo { m_Image = lightsBg, ImageName = Art + "UI/progress.png" } };
@@ -151,9 +151,9 @@ namespace Example
                 light.raycastTarget = false;
                 B.Image(light.transform, "On", 0, 0, 70, 70, Art + "UI/light_on.png").Hide().raycastTarget = false;
             }
-            controller.m_TryAgainBtn = Anchor(B.Button(ui, "BtnTryAgain", 0, -100, photo, "OnClickTryAgain"), 0.5f, 0);
+            controller.m_TryAgainBtn = B.Anchor(B.Button(ui, "BtnTryAgain", 0, -100, photo, "OnClickTryAgain"), 0.5f, 0);
             controller.m_TryAgainBtn.GetComponent<Image>().raycastTarget = false;
-            controller.m_SkipBtn = Anchor(B.Image(ui, "BtnSkip", -90, 90, 120, 120).Add<Button>(), 1, 0);
+            controller.m_SkipBtn = B.Anchor(B.Image(ui, "BtnSkip", -90, 90, 120, 120).Add<Button>(), 1, 0);
             controller.m_SkipBtn.GetComponent<Image>().raycastTarget = false;
             controller.m_SkipBtn.localScale = Vector3.zero;
             controller.handTip = Hand(ui);
@@ -300,14 +300,6 @@ namespace Example
         static ParticleSystem Particle(Transform parent, string name) => B.Go(parent, name).Add<ParticleSystem>();
 
         static SpriteRendererInfo Info(SpriteRenderer sr, string image) => new SpriteRendererInfo { m_SpriteRenderer = sr, ImageName = image };
-
-        /// <summary>Anchors a UI object at a point of its parent, (0, 0) the bottom left.</summary>
-        static RectTransform Anchor(Component c, float x, float y)
-        {
-            var rt = (RectTransform)c.transform;
-            EngineHost.Layout(rt, new Vector2(x, y), new Vector2(x, y), new Vector2(0.5f, 0.5f));
-            return rt;
-        }
 
         static void Lock(ToolIconButton icon)
         {

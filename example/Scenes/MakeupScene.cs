@@ -143,17 +143,13 @@ namespace Example
 
         static RectTransform Side(Transform ui, string name, float x)
         {
-            RectTransform side = B.Ui(ui, name, x, 0, 150, 1000);
-            EngineHost.Layout(side, new Vector2(0, 0.5f), new Vector2(0, 0.5f), new Vector2(0.5f, 0.5f));
-            return side;
+            return B.Anchor(B.Ui(ui, name, x, 0, 150, 1000), 0, 0.5f);
         }
 
         /// <summary>A button at a top corner (0 left, 1 right).</summary>
         static RectTransform Corner(Transform ui, string name, float side, float x, float y)
         {
-            RectTransform button = (RectTransform)B.Image(ui, name, x, y, 100, 100, Art + name + ".png").transform;
-            EngineHost.Layout(button, new Vector2(side, 1), new Vector2(side, 1), new Vector2(0.5f, 0.5f));
-            return button;
+            return B.Anchor(B.Image(ui, name, x, y, 100, 100, Art + name + ".png"), side, 1);
         }
 
         /// <summary>A button on the bottom edge (0 left, 0.5 middle, 1 right) that takes no taps until shown.</summary>
@@ -161,7 +157,7 @@ namespace Example
         {
             RectTransform rt = (RectTransform)button.transform;
             Vector2 at = rt.anchoredPosition;
-            EngineHost.Layout(rt, new Vector2(side, 0), new Vector2(side, 0), new Vector2(0.5f, 0.5f));
+            B.Anchor(rt, side, 0);
             rt.anchoredPosition = at;
             button.GetComponent<Image>().raycastTarget = false;
             return rt;

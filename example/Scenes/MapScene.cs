@@ -65,15 +65,13 @@ namespace Example
             controller.btnSound = TopButton(panel, "BtnSound", new Vector2(1, 1), -80).Add<Toggle>();
             controller.btnSound.graphic = Example.Build.Image(controller.btnSound.transform, "Muted", 0, 0, 80, 80);
             controller.btnStore = Example.Build.Image(panel, "BtnStore", -100, 0).transform as RectTransform;
-            EngineHost.Layout(controller.btnStore, new Vector2(0, 0.5f), new Vector2(0, 0.5f), new Vector2(0.5f, 0.5f));
+            Example.Build.Anchor(controller.btnStore, 0, 0.5f);
         }
 
         /// <summary>A button anchored at the top, waiting above the screen.</summary>
         static RectTransform TopButton(RectTransform panel, string name, Vector2 anchor, float x)
         {
-            RectTransform button = Example.Build.Image(panel, name, x, 100).transform as RectTransform;
-            EngineHost.Layout(button, anchor, anchor, new Vector2(0.5f, 0.5f));
-            return button;
+            return Example.Build.Anchor(Example.Build.Image(panel, name, x, 100), anchor.x, anchor.y);
         }
     }
 }
