@@ -129,16 +129,15 @@ namespace UnityEngine
 
         /// <summary>
         /// An object by its scene path, "Root/Child/...", inactive ones included. Where several at
-        /// a step share the name, the first that a tap can reach (active, on the screen, not scaled
-        /// to zero) goes
-        /// first, then the others in order.
+        /// a step share the name, those a tap can reach (active, on the screen, not scaled to zero)
+        /// go first, then the others, each in order.
         /// </summary>
         public static GameObject Find(string path) => Find(Engine.s_Roots.Select(r => r.transform).ToArray(), path.Split('/'), 0)?.gameObject;
 
         static Transform Find(IEnumerable<Transform> level, string[] names, int step)
         {
-            Transform[] named = level.Where(t => t.gameObject.m_Name == names[step] && !t.gameObject.m_Destroyed).ToArray();
-            foreach (Transform t in named.Where(Reachable).Concat(named.Where(t => !Reachable(t))))
+            // OrderBy is stable: the reachable ones first, each group in its own order.
+            foreach (Transform t in level.Where(t => t.gameObject.m_Name == names[step] && !t.gameObject.m_Destroyed).OrderBy(t => !Reachable(t)))
             {
                 Transform found = step == names.Length - 1 ? t : Find(t.m_Children.ToArray(), names, step + 1);
                 if (found != null) return found;
