@@ -80,6 +80,8 @@ namespace JALTARIO
             if (dir != m_CurrentKnitDir)
             {
                 m_KnitAnimator.speed = 0; //如果按的不是动画播放方向的方向，暂停动画
+                // Update derives the speed from the time since the last press; 2 s keeps it at 0.
+                m_PressedTime = 2;
                 return;
             }
 

@@ -115,7 +115,7 @@ namespace JALTARIO
 
             if (STEP_1 && STEP_2 && STEP_3 && STEP_4 && STEP_5)
             {
-                ShowLevelComplete();
+                ShowLevelCompleteButton();
             }
         }
 

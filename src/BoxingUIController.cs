@@ -142,6 +142,7 @@ namespace JALTARIO
         {
             // A spin restarted mid-turn would otherwise stack on the running one.
             btnProgress.DOKill(false);
+            btnProgress.localRotation = Quaternion.identity;
             btnProgress.DOLocalRotate(Vector3.forward * 360, 1, RotateMode.FastBeyond360).SetEase(Ease.InOutQuart).OnComplete(() =>
             {
                 btnProgress.localRotation = Quaternion.identity;

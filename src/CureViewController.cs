@@ -79,9 +79,9 @@ namespace JALTARIO
 
         public void StartGame(bool isFromSkip)
         {
-            this.StartCoroutine(CurePageManager.Instance.uiController.FlashWhiteScreen(0f, 1f));
-            // Runs on CurePageManager rather than on this view, so starting it does not depend on
-            // this view being active. The view is only activated inside the coroutine.
+            CurePageManager.Instance.uiController.StartCoroutine(CurePageManager.Instance.uiController.FlashWhiteScreen(0f, 1f));
+            // Both run elsewhere than on this view, so starting them does not depend on this view
+            // being active. The view is only activated inside the coroutine.
             CurePageManager.Instance.StartCoroutine(StartGameAnim());
         }
 

@@ -135,6 +135,7 @@ namespace JALTARIO
         {
             // A spin restarted mid-turn would otherwise overlap the running one.
             btnProgress.DOKill(false);
+            btnProgress.localRotation = Quaternion.identity;
             // Spins a full turn. The rotation is reset afterwards so that the next spin starts
             // from zero.
             btnProgress.DOLocalRotate(Vector3.forward*360, 1, RotateMode.FastBeyond360).SetEase(Ease.InOutQuart).OnComplete(() =>

@@ -178,11 +178,11 @@ namespace JALTARIO
                         1 << LayerMask.NameToLayer("UI"));
                     if (rets == null || rets.Length == 0)
                     {
-                        // Away from any UI-layer collider, the x and y scale change by up to ±0.1
-                        // each frame, following the sine of the frame count. Over such a collider,
-                        // the scale returns to 1.
+                        // Away from any UI-layer collider, the x and y scale wobble within ±0.1 of
+                        // 1, following the sine of the frame count. Over such a collider, the scale
+                        // returns to 1.
                         var f = Mathf.Sin(Time.frameCount) * .1f;
-                        drager.transform.localScale += new Vector3(f, f, 1);
+                        drager.transform.localScale = Vector3.one + new Vector3(f, f, 0);
                     }
                     else
                     {

@@ -200,7 +200,7 @@ namespace JALTARIO
                     if (cols == null || cols.Length == 0)
                     {
                         float val = Mathf.Sin(Time.frameCount) * 0.1f;
-                        drager.transform.localScale += new Vector3(val, val, 1);
+                        drager.transform.localScale = Vector3.one + new Vector3(val, val, 0);
                     }
                     else
                     {
@@ -282,8 +282,8 @@ namespace JALTARIO
 
             DecoNotebookPageManager.Instance.viewController.OnTool2Complete(
                 m_PosterBg.sprite,
-                m_PosterPaster.sprite,
-                m_PosterBorder.sprite);
+                m_PosterPaster.gameObject.activeSelf ? m_PosterPaster.sprite : null,
+                m_PosterBorder.gameObject.activeSelf ? m_PosterBorder.sprite : null);
         }
 
         /// <summary>

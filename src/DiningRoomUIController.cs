@@ -149,6 +149,7 @@ namespace JALTARIO
 		public void ShowProgressChangeAnim()
 		{
 			btnProgress.DOKill();
+			btnProgress.localRotation = Quaternion.identity;
 			// DOKill first so a restart mid-spin does not stack rotations. The reset to identity
 			// stops the 360 degrees from accumulating.
 			btnProgress.DOLocalRotate(new Vector3(0, 0, 360), 1f, RotateMode.FastBeyond360).SetEase(Ease.InOutQuart).OnComplete(()=> {

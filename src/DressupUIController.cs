@@ -318,6 +318,7 @@ namespace JALTARIO
 		public void ShowProgressChangeAnim()
 		{
 			btnProgress.DOKill(false);
+			btnProgress.localRotation = Quaternion.identity;
 			// FastBeyond360 makes 360 a full spin instead of no turn. Rotation is reset afterwards
 			// so it does not stay at 360. DOKill also cancels any pending slide from
 			// ShowProgressBtn or HideProgressBtn.
@@ -443,6 +444,8 @@ namespace JALTARIO
 		//出現跳過btn
 		public void ShowSkipBtn(UnityEngine.Events.UnityAction onClick)
 		{
+			// Only the latest callback answers a click.
+			m_SkipBtn.GetComponent<Button>().onClick.RemoveAllListeners();
 			m_SkipBtn.GetComponent<Button>().onClick.AddListener(onClick);
 			// The button only takes clicks after it has fully scaled in. HideSkipBtn turns clicks
 			// off immediately.

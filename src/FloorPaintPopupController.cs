@@ -170,19 +170,19 @@ namespace JALTARIO
                         lastDistance = distance;
                     }
 
-                    // Scale follows the finger distance one to one, in pixels. Fingers moving 20
-                    // px apart add 20 to x and y, and the result is kept between 70 and 300.
-                    float scaleChangeValue = (distance - lastDistance) * 1;
+                    // Scale follows the finger distance, a hundredth per pixel. Fingers moving 20
+                    // px apart add 0.2 to x and y, and the result is kept between 0.7 and 3.
+                    float scaleChangeValue = (distance - lastDistance) * 0.01f;
                     m_SelectedSticker.transform.localScale +=
                         new Vector3(scaleChangeValue, scaleChangeValue, 0);
 
-                    if (m_SelectedSticker.transform.localScale.x < 70)
+                    if (m_SelectedSticker.transform.localScale.x < 0.7f)
                     {
-                        m_SelectedSticker.transform.localScale = new Vector3(70, 70, 1);
+                        m_SelectedSticker.transform.localScale = new Vector3(0.7f, 0.7f, 1);
                     }
-                    else if (m_SelectedSticker.transform.localScale.x > 300)
+                    else if (m_SelectedSticker.transform.localScale.x > 3)
                     {
-                        m_SelectedSticker.transform.localScale = new Vector3(300, 300, 1);
+                        m_SelectedSticker.transform.localScale = new Vector3(3, 3, 1);
                     }
 
                     lastDistance = distance;
@@ -273,7 +273,7 @@ namespace JALTARIO
                     if (cols == null || cols.Length == 0)
                     {
                         float val = Mathf.Sin(Time.frameCount) * 0.1f;
-                        drager.transform.localScale += new Vector3(val, val, 1);
+                        drager.transform.localScale = Vector3.one + new Vector3(val, val, 0);
                     }
                     else
                     {
@@ -438,6 +438,7 @@ namespace JALTARIO
             m_ScreenTexture.Apply();
             RenderTexture.active = null;
             rt.Release();
+            Destroy(rt);
 
             // The capture camera is destroyed after one render.
             Destroy(screenShotCamera.gameObject);

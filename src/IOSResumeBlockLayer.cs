@@ -26,6 +26,8 @@ public class IOSResumeBlockLayer : MonoBehaviour {
     public static void Show(bool isFade = false, System.Action callBack = null) {
         if (!m_instance)
             Instantiate(Resources.Load<IOSResumeBlockLayer>("JALTARIO/IOSResumeBlockLayer"));
+        // A Remove still waiting out its delay would otherwise destroy the layer shown now.
+        m_instance.StopAllCoroutines();
 
         if (isFade) {
             // Stops any running fade-out first, so it cannot finish after this fade-in and destroy
@@ -44,6 +46,9 @@ public class IOSResumeBlockLayer : MonoBehaviour {
         }
         else {
             // Without a fade only the mask is set, to opaque black, and the callback runs at once.
+            // A running fade-out is stopped first, as its end would destroy the layer.
+            m_instance.image.DOKill();
+            m_instance.mask.DOKill();
             m_instance.mask.color = Color.black;
             if (callBack != null) {
                 callBack();
@@ -90,7 +95,7 @@ public class IOSResumeBlockLayer : MonoBehaviour {
             if (callBack != null) {
                 callBack();
             }
-            Destroy(m_instance.gameObject);
+            Destroy(gameObject);
             m_instance = null;
         }
     }

@@ -38,10 +38,10 @@ namespace JALTARIO
 			}	
 			Transform tFirst=Content.GetChild(0);
 			// Offset of the first item from the slot grid. Example with ItemWidth 200 and
-			// ItemSpace 0: x=-450 gives 450%200=50; x=-580 gives 180, which becomes 200-180=20.
+			// ItemSpace 0: x=-450 gives 450%200=50; x=-580 gives 180, which becomes -(200-180)=-20.
 			fixDis=Mathf.Abs(tFirst.localPosition.x)%ItemWidth-ItemSpace;
 			if(fixDis>ItemWidth/2){
-				fixDis=ItemWidth-fixDis;
+				fixDis=-(ItemWidth-fixDis);
 			}
 			this.fixDis=fixDis;
 			if(Mathf.Abs(fixDis)>0.1){

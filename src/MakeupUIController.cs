@@ -342,6 +342,7 @@ namespace JALTARIO
         public void ShowProgressChangeAnim()
         {
             btnProgress.DOKill();
+            btnProgress.localRotation = Quaternion.identity;
             btnProgress.DOLocalRotate(new Vector3(0, 0, 360), 1, RotateMode.FastBeyond360).SetEase(Ease.InOutQuart).OnComplete((() =>
             {
                 // Reset to zero so the next full-turn spin starts from an upright button.
@@ -458,7 +459,8 @@ namespace JALTARIO
 
         public void ShowSkipBtn(UnityEngine.Events.UnityAction onClick)
         {
-            // Each call adds another listener, and this class never removes one.
+            // Only the latest callback answers a click.
+            m_SkipBtn.GetComponent<Button>().onClick.RemoveAllListeners();
             m_SkipBtn.GetComponent<Button>().onClick.AddListener(onClick);
             m_SkipBtn.DOScale(1, 0.7f).SetEase(Ease.OutBack).OnComplete(delegate ()
             {

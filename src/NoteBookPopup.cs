@@ -254,7 +254,7 @@ namespace JALTARIO
                     if (cc == null || cc.Length == 0)
                     {
                         float scaleValue = Mathf.Sin(Time.frameCount) * 0.1f;
-                        drager.transform.localScale += new Vector3(scaleValue, scaleValue, 1);
+                        drager.transform.localScale = Vector3.one + new Vector3(scaleValue, scaleValue, 0);
                     }
                     else
                     {
@@ -307,6 +307,7 @@ namespace JALTARIO
             RenderTexture.active = null;
 
             rt.Release();
+            Destroy(rt);
             // The capture camera is destroyed, so the capture can run only once per popup.
             Destroy(m_ScreenShotCamera.gameObject);
             QualitySettings.antiAliasing = aaLevel;

@@ -116,6 +116,7 @@ namespace JALTARIO
                 m_ImageList[i].m_Image.sprite = loadedSprite[m_ImageList[i].ImageName];
             }
             
+            m_SelectedStyleRoot = container;
             m_Parts = container.Find("Parts");
             m_BottomPosints = container.Find("BottomPart");
             m_TopParts = container.Find("TopPartPoints");

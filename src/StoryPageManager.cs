@@ -70,7 +70,7 @@ namespace JALTARIO
         void ShowSkip()
         {
             btnSkip.gameObject.SetActive(true);
-            btnSkip.DOKill();
+            btnSkip.transform.DOKill();
             btnSkip.raycastTarget = false;
             btnSkip.transform.localScale = Vector3.zero;
             btnSkip.transform.DOScale(1f, 0.5f).SetEase(Ease.OutBack).OnComplete(() => {
@@ -81,7 +81,7 @@ namespace JALTARIO
 
         void HideSkipAndText()
         {
-            btnSkip.DOKill();
+            btnSkip.transform.DOKill();
             btnSkip.transform.localScale = Vector3.zero;
             btnSkip.gameObject.SetActive(false);
             txtTop.gameObject.SetActive(false);

@@ -74,11 +74,12 @@ namespace JALTARIO
             Transform col = tool.currentCollider.transform;
             tool.drager.dragTarget.DOScale(Vector3.one, 0.3f);
             HideFlashTios();
-            // Completion is checked only after the 0.3 s snap, so the last item lands before the
+            // Only the last item's drop completes, after its 0.3 s snap, so it lands before the
             // popup closes.
+            bool isLast = m_RightChooseCount >= CHIP_COUNT;
             yield return tool.drager.dragTarget.DOMove(col.position, 0.3f).WaitForCompletion();
 
-            if (m_RightChooseCount >= CHIP_COUNT)
+            if (isLast)
             {
                 BoxingPageManager.Instance.m_GameController.Tool4Complete();
                 Close();

@@ -96,7 +96,7 @@ namespace ADFix
 
         public void SendEnterGame() {
 
-            if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) {
+            if (Application.platform == RuntimePlatform.Android) {
                 using (AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
                     using (AndroidJavaObject jo = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity")) {
                         jo.Call("sendEnterGame");

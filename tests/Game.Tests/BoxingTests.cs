@@ -251,7 +251,11 @@ namespace Game.Tests
             EngineHost.Wait(12);
             Assert.True(Page.STEP_5);
             Assert.Contains("state=breath", Look(Room + "Girl"));
-            EngineHost.Wait(2.5f);
+            // All five steps show the level-complete button; its end story leads to the reward.
+            EngineHost.Wait(1);
+            Assert.Null(EngineHost.Find(Ui + "PresentPopup(Clone)"));
+            Assert.Equal(0, UnlockManager.instance.GetLvCompleteCount());
+            Click(Ui + "BtnLevelComplete", 25);
             Assert.Equal(7, UnlockManager.instance.GetUnlockMapLevel());
             Assert.Equal(7, BasePageManager.sharedData["UnlockedMap"]);
             Assert.Equal(1, UnlockManager.instance.GetLvCompleteCount());

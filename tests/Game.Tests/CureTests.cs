@@ -201,6 +201,11 @@ namespace Game.Tests
             OpenWith(1, 2);
             Drag(Bar + "Tool4", Role + "Shoes");
             EngineHost.Wait(4.5f);
+            // The tip shows while a part is dragged, and fades when it is let go elsewhere.
+            Drag(Shoe + "Parts/Part1", Shoe + "Progress");
+            Assert.Equal(1f, Find(Shoe + "FlashTips").GetComponent<Image>().color.a);
+            EngineHost.Wait(1);
+            Assert.Equal(0f, Find(Shoe + "FlashTips").GetComponent<Image>().color.a);
             for (int k = 1; k <= 4; k++)
             {
                 Drag(Shoe + "Parts/Part" + k, Shoe + "TopPartPoints/Part" + k);

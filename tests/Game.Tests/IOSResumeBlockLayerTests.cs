@@ -48,6 +48,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ShowDuringADelayedOrFadingRemoveKeepsTheLayer()
+        {
+            IOSResumeBlockLayer.Show();
+            IOSResumeBlockLayer.Remove(1f);
+            EngineHost.Wait(0.5f);
+            IOSResumeBlockLayer.Show();
+            EngineHost.Wait(1f);
+            Assert.NotNull(EngineHost.Find("IOSResumeBlockLayer(Clone)"));
+
+            IOSResumeBlockLayer.Remove(0, true);
+            EngineHost.Wait(0.3f);
+            IOSResumeBlockLayer.Show();
+            EngineHost.Wait(0.5f);
+            Assert.NotNull(EngineHost.Find("IOSResumeBlockLayer(Clone)"));
+            Assert.Equal(Color.black, Mask.color);
+        }
+
+        [Fact]
         public void ShowAfterRemoveMakesAFreshLayerAndRemoveWithoutLayerDoesNothing()
         {
             int removed = 0;

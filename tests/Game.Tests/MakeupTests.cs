@@ -335,6 +335,8 @@ namespace Game.Tests
         public void SkippingTheEndStoryCompletesTheDayAtOnceWithoutTheTears()
         {
             Photo();
+            // A second report of the finished day shows the skip button again; one tap ends it once.
+            Page.CheckLevelComplete();
             EngineHost.Wait(2.5f);
             Click(Ui + "BtnSkip", 0.1f);
             Assert.Null(Dialog);
