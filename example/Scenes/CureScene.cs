@@ -261,7 +261,7 @@ namespace Example
             Transform c = popup.container;
             Image bg = Example.Build.Image(c, "Bg", 0, 0, 640, 900);
             Pieces(c, popup);
-            // The tip flashes while a part is dragged.
+            // The tip flashes while a part is dragged, until it is let go or placed.
             Image flashTips = Example.Build.Image(c, "FlashTips", 0, 120, 420, 320);
             flashTips.color = new Color(1, 1, 1, 0);
             flashTips.raycastTarget = false;
@@ -269,6 +269,7 @@ namespace Example
             {
                 Example.Build.Wire(part.onStartDrag, popup, "ShowFlashTips");
                 Example.Build.Wire(part.onEndDrag, popup, "HideFlashTips");
+                Example.Build.Wire(part.onHover, popup, "HideFlashTips");
             }
             // The seam the glue runs along: Pos1 to Pos8 and the glue's picture.
             RectTransform sauce = Example.Build.Ui(c, "Sauce", 0, 120, 400, 200);
