@@ -43,7 +43,6 @@ namespace JALTARIO
 			if(fixDis>ItemWidth/2){
 				fixDis=-(ItemWidth-fixDis);
 			}
-			this.fixDis=fixDis;
 			if(Mathf.Abs(fixDis)>0.1){
 				IsNeedFix=true;
 			}
@@ -58,7 +57,6 @@ namespace JALTARIO
 			if(fixDis>ItemWidth/2){
 				fixDis=-(ItemWidth-fixDis);
 			}
-			this.fixDis=fixDis;
 			if(Mathf.Abs(fixDis)>0.1){
 				IsNeedFix=true;
 			}else{
