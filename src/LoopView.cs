@@ -69,7 +69,7 @@ namespace JALTARIO
 				return;
 			}
 			float delx=(eventData.position.x-DragStart.x);
-			RefresItemPos(delx);
+			RefreshItemPos(delx);
 			//左滑
 			if(delx<0){
 				CheckFirstItem();
@@ -104,7 +104,7 @@ namespace JALTARIO
 				tLast.SetAsFirstSibling();
 			}
 		}
-		void RefresItemPos(float delx){
+		void RefreshItemPos(float delx){
 			for(int i=0;i<Content.childCount;i++){
 				Transform child = Content.GetChild(i);
 				Vector3 pos=child.localPosition;
@@ -120,10 +120,10 @@ namespace JALTARIO
 			}
 			DragStart=eventData.position;
 		}
-		public void EnableItem(bool fag){
+		public void EnableItem(bool enable){
 			for(int i=0;i<Content.childCount;i++){
 				Transform child = Content.GetChild(i);
-				child.GetComponentInChildren<ToolIconButton>().enabled=fag;
+				child.GetComponentInChildren<ToolIconButton>().enabled=enable;
 			}
 		}
 
