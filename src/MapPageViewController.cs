@@ -46,8 +46,8 @@ namespace JALTARIO
                 Transform tr = m_LevelRoot.GetChild(i);
                 tr.localScale = Vector3.zero;
             }
-            int num = UnlockManager.instance.GetUnlockMapLevel();
-            for (int i = 0; i < num; i++)
+            int unlockedCount = UnlockManager.instance.GetUnlockMapLevel();
+            for (int i = 0; i < unlockedCount; i++)
             {
                 Transform tr = m_LevelRoot.GetChild(i);
                 tr.GetComponent<SpriteRenderer>().material = m_SpriteNormalMat;
@@ -104,9 +104,9 @@ namespace JALTARIO
                 // unlock. The level stays grey and untappable until ShowEnterAnim reveals it.
                 BasePageManager.sharedData.Remove("UnlockedMap");
                 m_HaveUnlockMap = true;
-                Transform temp = m_LevelRoot.GetChild(m_CurrentUnlockMap - 1);
-                temp.GetComponent<SpriteRenderer>().material = m_SpriteGaryMat;
-                temp.GetComponent<Collider2D>().enabled = false;
+                Transform unlockedLevel = m_LevelRoot.GetChild(m_CurrentUnlockMap - 1);
+                unlockedLevel.GetComponent<SpriteRenderer>().material = m_SpriteGaryMat;
+                unlockedLevel.GetComponent<Collider2D>().enabled = false;
             }
 
             // A missing key reads as 0, so a player who has never seen the map gets the intro.
@@ -115,8 +115,8 @@ namespace JALTARIO
 
         protected void OnUnlockLevels()
         { 
-            int num = UnlockManager.instance.GetUnlockMapLevel();
-            for (int i = 0; i < num; i++)
+            int unlockedCount = UnlockManager.instance.GetUnlockMapLevel();
+            for (int i = 0; i < unlockedCount; i++)
             {
                 Transform tr = m_LevelRoot.GetChild(i);
                 tr.GetComponent<SpriteRenderer>().material = m_SpriteNormalMat;
@@ -187,10 +187,10 @@ namespace JALTARIO
             {
                 // The reveal happens after the pop-in so the particle lands on a visible button.
                 // Each button needs a child transform to anchor the particle.
-                Transform temp = m_LevelRoot.GetChild(m_CurrentUnlockMap - 1);
-                temp.GetComponent<SpriteRenderer>().material = m_SpriteNormalMat;
-                temp.GetComponent<Collider2D>().enabled = true;
-                MapPageManager.Instance.togetherParticle.transform.position = temp.GetChild(0).position;
+                Transform unlockedLevel = m_LevelRoot.GetChild(m_CurrentUnlockMap - 1);
+                unlockedLevel.GetComponent<SpriteRenderer>().material = m_SpriteNormalMat;
+                unlockedLevel.GetComponent<Collider2D>().enabled = true;
+                MapPageManager.Instance.togetherParticle.transform.position = unlockedLevel.GetChild(0).position;
                 MapPageManager.Instance.togetherParticle.Play();
                 AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/shiny", 1f, 0f, true);
             }
@@ -222,15 +222,15 @@ namespace JALTARIO
             // s, then to (0.87, 1.13) in 0.125 s, then back to 1 in about 0.167 s, for about 0.42
             // s in all.
             Sequence s= DOTween.Sequence();             
-            Vector3 m_OriginalScale = new Vector3(1,1,1);              
+            Vector3 originalScale = new Vector3(1,1,1);              
             var extraScale=0.13f;               
-            var _duration=0.5f;               
+            var duration=0.5f;               
             s.Append(evt.pointerOnObject.transform.DOScale(
-                new Vector3(m_OriginalScale.x + extraScale, m_OriginalScale.y - extraScale, 1), _duration / 4));               
-            s.Append(evt.pointerOnObject.transform.DOScale(new Vector3(m_OriginalScale.x - extraScale,
-                m_OriginalScale.y + extraScale, 1),_duration/4));               
-            s.Append(evt.pointerOnObject.transform.DOScale(new Vector3(m_OriginalScale.x,
-                m_OriginalScale.y, 1),_duration/3));              
+                new Vector3(originalScale.x + extraScale, originalScale.y - extraScale, 1), duration / 4));               
+            s.Append(evt.pointerOnObject.transform.DOScale(new Vector3(originalScale.x - extraScale,
+                originalScale.y + extraScale, 1),duration/4));               
+            s.Append(evt.pointerOnObject.transform.DOScale(new Vector3(originalScale.x,
+                originalScale.y, 1),duration/3));              
             s.Play();
             for (int i = 0; i < m_LevelRoot.childCount; i++)
             {
@@ -311,8 +311,8 @@ namespace JALTARIO
             }
             if (Input.GetMouseButtonDown(0))
             {
-                Collider2D[] sets = Physics2D.OverlapPointAll(Camera.main.ScreenToWorldPoint(Input.mousePosition));
-                if (sets != null && sets.Length > 0)
+                Collider2D[] hits = Physics2D.OverlapPointAll(Camera.main.ScreenToWorldPoint(Input.mousePosition));
+                if (hits != null && hits.Length > 0)
                 {
                     m_isDown = true;
                     m_LastTouchPos = Input.mousePosition;
