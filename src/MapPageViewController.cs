@@ -152,8 +152,8 @@ namespace JALTARIO
             {
                 // A stored 1 means the completion dialogue is pending. It is set to 2 so it plays
                 // once. That dialogue takes 0.2 + 3 + 3.5 + 4 + 3.2 = 13.9 s.
-                bool isPlayedLevel7CompleteAnim = PlayerPrefs.GetInt("FristCompleteAnimPlay", 0) == 1;
-                if (isPlayedLevel7CompleteAnim)
+                bool isLevel7CompleteAnimPending = PlayerPrefs.GetInt("FristCompleteAnimPlay", 0) == 1;
+                if (isLevel7CompleteAnimPending)
                 {
                     yield return new WaitForSeconds(0.2f);
                     m_MainRoleAnimator.Play("2");
