@@ -369,14 +369,12 @@ namespace JALTARIO
                 {
                     if (-m_Camera.transform.position.x * 113.6f - (m_MapWidth - Screen.width * clampFactorV) / 2f >= 0)
                     {
-                        Vector3 iTween_CameraTo_v3 = new Vector3(-((m_MapWidth - Screen.width * clampFactorV) / 2f) / 113.6f, m_Camera.transform.position.y, m_Camera.transform.position.z);
-                        m_Camera.transform.position = iTween_CameraTo_v3;
+                        m_Camera.transform.position = new Vector3(-((m_MapWidth - Screen.width * clampFactorV) / 2f) / 113.6f, m_Camera.transform.position.y, m_Camera.transform.position.z);
                     }
                     else if (m_Camera.transform.position.x * 113.6f + Screen.width * clampFactorV / 2f > (m_MapWidth / 2))
                     {
                         // m_MapWidth / 2 is integer division, so an odd width loses half a pixel.
-                        Vector3 iTween_CameraTo_v3 = new Vector3(((m_MapWidth / 2) - Screen.width * clampFactorV / 2f) / 113.6f, m_Camera.transform.position.y, m_Camera.transform.position.z);
-                        m_Camera.transform.position = iTween_CameraTo_v3;
+                        m_Camera.transform.position = new Vector3(((m_MapWidth / 2) - Screen.width * clampFactorV / 2f) / 113.6f, m_Camera.transform.position.y, m_Camera.transform.position.z);
                     }
                 }
                 else if (m_DragType == DragType.Vertical)
