@@ -29,10 +29,10 @@ namespace JALTARIO
         int m_CurrentLv;
         int m_NextLv;
         Sprite[] m_LevelSpriteNormalList;
-        Sprite[] m_LevelSpriteHilghtList;
+        Sprite[] m_LevelSpriteHighlightList;
 
         public Transform m_PressTips;
-        private bool isFristEnter;
+        private bool isFirstEnter;
         public bool s_ComletetLevel7;
         /// <summary>
         /// Every button starts at scale zero so ShowEnterAnim can pop them in. The first
@@ -71,20 +71,20 @@ namespace JALTARIO
             m_LevelSpriteNormalList[4] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Fri.png"];
             m_LevelSpriteNormalList[5] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Sat.png"];
             m_LevelSpriteNormalList[6] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Sun.png"];
-            m_LevelSpriteHilghtList = new Sprite[7];
-            m_LevelSpriteHilghtList[0] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Mon_s.png"];
-            m_LevelSpriteHilghtList[1] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Tues_s.png"];
-            m_LevelSpriteHilghtList[2] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Wed_s.png"];
-            m_LevelSpriteHilghtList[3] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Thurs_s.png"];
-            m_LevelSpriteHilghtList[4] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Fri_s.png"];
-            m_LevelSpriteHilghtList[5] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Sat_s.png"];
-            m_LevelSpriteHilghtList[6] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Sun_s.png"];
+            m_LevelSpriteHighlightList = new Sprite[7];
+            m_LevelSpriteHighlightList[0] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Mon_s.png"];
+            m_LevelSpriteHighlightList[1] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Tues_s.png"];
+            m_LevelSpriteHighlightList[2] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Wed_s.png"];
+            m_LevelSpriteHighlightList[3] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Thurs_s.png"];
+            m_LevelSpriteHighlightList[4] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Fri_s.png"];
+            m_LevelSpriteHighlightList[5] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Sat_s.png"];
+            m_LevelSpriteHighlightList[6] = BasePageManager.loadedSprite[GamePageManager.S_ProjectCode + "/MapPage/Sun_s.png"];
             for (int i = 0; i < m_LevelRoot.childCount; i++)
             {
                 Transform tr = m_LevelRoot.GetChild(i);
                 if (i==UnlockManager.currentLv-1)
                 {
-                    tr.GetComponent<SpriteRenderer>().sprite = m_LevelSpriteHilghtList[i];
+                    tr.GetComponent<SpriteRenderer>().sprite = m_LevelSpriteHighlightList[i];
                 }
                 else
                 {
@@ -110,7 +110,7 @@ namespace JALTARIO
             }
 
             // A missing key reads as 0, so a player who has never seen the map gets the intro.
-            isFristEnter = PlayerPrefs.GetInt("frist_enter_map")==0;
+            isFirstEnter = PlayerPrefs.GetInt("frist_enter_map")==0;
         }
 
         protected void OnUnlockLevels()
@@ -130,13 +130,13 @@ namespace JALTARIO
         /// </summary>
         public IEnumerator ShowEnterAnim()
         {
-            if (isFristEnter)
+            if (isFirstEnter)
             {
                 m_MainRoleAnimator.Play("1");
                 // The flag is saved before the dialogue so the intro never replays, even if the
                 // player leaves during it. The dialogue runs 1 + 4 + 4 = 9 s.
                 PlayerPrefs.SetInt("frist_enter_map",1);
-                isFristEnter=false;
+                isFirstEnter=false;
                 AudioManager.Instance.PlaySoundEffect("JALTARIO/Map/phonemsg",1f,0f,true);
 
                 yield return new WaitForSeconds(1f);
@@ -237,7 +237,7 @@ namespace JALTARIO
                 Transform tr = m_LevelRoot.GetChild(i);
                 if (i == m_NextLv - 1)
                 {
-                    tr.GetComponent<SpriteRenderer>().sprite = m_LevelSpriteHilghtList[i];
+                    tr.GetComponent<SpriteRenderer>().sprite = m_LevelSpriteHighlightList[i];
                 }
                 else
                 {
