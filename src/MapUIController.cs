@@ -41,12 +41,12 @@ namespace JALTARIO
             btnSound.GetComponent<Toggle>().onValueChanged.AddListener(OnAudioChange);
         }
 
-        private void OnAudioChange(bool flag)
+        private void OnAudioChange(bool mute)
         {
             AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/button_common", 1f, 0f, true);
-            btnSound.GetComponent<Toggle>().isOn = flag;
-            PlayerPrefs.SetInt("audio", flag ? 0 : 1);
-            AudioListener.volume = (flag ? 0 : 1);
+            btnSound.GetComponent<Toggle>().isOn = mute;
+            PlayerPrefs.SetInt("audio", mute ? 0 : 1);
+            AudioListener.volume = (mute ? 0 : 1);
             // Saved straight away so the setting survives a quit without a normal shutdown.
             PlayerPrefs.Save();
         }
