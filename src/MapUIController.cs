@@ -37,14 +37,14 @@ namespace JALTARIO
             // The toggle being on means muted. "audio" is 1 (the default) for sound on and 0 for
             // muted. The listener is added after isOn is set, so this first assignment does not
             // save or play the click.
-            btnSound.GetComponent<Toggle>().isOn = audio == 0;
-            btnSound.GetComponent<Toggle>().onValueChanged.AddListener(OnAudioChange);
+            btnSound.isOn = audio == 0;
+            btnSound.onValueChanged.AddListener(OnAudioChange);
         }
 
         private void OnAudioChange(bool mute)
         {
             AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/button_common", 1f, 0f, true);
-            btnSound.GetComponent<Toggle>().isOn = mute;
+            btnSound.isOn = mute;
             PlayerPrefs.SetInt("audio", mute ? 0 : 1);
             AudioListener.volume = (mute ? 0 : 1);
             // Saved straight away so the setting survives a quit without a normal shutdown.
