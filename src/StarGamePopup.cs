@@ -55,8 +55,7 @@ namespace JALTARIO
             // The block is lifted in the same call, and InitGame shows the lines and hand tip
             // after 1 second.
             BlockLayer.Show("BlockLayer2");
-            Transform root = container.Find("GameRoot");
-            m_SelectedStyleRoot = root;
+            m_SelectedStyleRoot = container.Find("GameRoot");
             StartCoroutine (InitGame ());
             BlockLayer.Remove();
         }
