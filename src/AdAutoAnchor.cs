@@ -45,8 +45,8 @@ namespace JALTARIO
                 Vector2 bannerSize = PluginManager.Instance.adsPlugin.GetBannerSize();
                 // Converts screen pixels to units of a layout 768 wide. Example: a 1536-pixel-wide
                 // screen gives 2, so a 100-pixel banner lowers the height offset by 50.
-                float orix = UnityEngine.Screen.width / 768.0f;
-                transform.GetComponent<RectTransform>().sizeDelta = new Vector2(0, -(bannerSize.y / orix));
+                float screenScale = UnityEngine.Screen.width / 768.0f;
+                transform.GetComponent<RectTransform>().sizeDelta = new Vector2(0, -(bannerSize.y / screenScale));
                 Debug.LogError("Banner size is :" + bannerSize.x + "X" + bannerSize.y);
             }
         }
