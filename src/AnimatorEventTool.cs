@@ -47,13 +47,13 @@ namespace JALTARIO
                 Debug.Break();
             }
 
-            Transform tileObj = transform.Find(args[0]);
-            if (tileObj == null)
+            Transform child = transform.Find(args[0]);
+            if (child == null)
             {
                 Debug.Break();
             }
 
-            Animator anim = tileObj.GetComponent<Animator>();
+            Animator anim = child.GetComponent<Animator>();
             if (anim == null)
             {
                 Debug.Break();
@@ -71,13 +71,13 @@ namespace JALTARIO
                 Debug.Break();
             }
 
-            Transform tileObj = transform.Find(args[0]);
-            if (tileObj == null)
+            Transform child = transform.Find(args[0]);
+            if (child == null)
             {
                 Debug.Break();
             }
 
-            SkeletonAnimation anim = tileObj.GetComponent<SkeletonAnimation>();
+            SkeletonAnimation anim = child.GetComponent<SkeletonAnimation>();
             if (anim == null)
             {
                 Debug.Break();
