@@ -136,19 +136,19 @@ namespace JALTARIO
         /// The old texture is destroyed before the new one is assigned. The callback gets null when
         /// the target is gone or nothing was loaded.
         /// </summary>
-        protected IEnumerator LoadSpriteAndReplace(string url, RawImage sr, Action<Texture2D> callBack = null)
+        protected IEnumerator LoadSpriteAndReplace(string url, RawImage image, Action<Texture2D> callBack = null)
         {
 
             ResManager.Instance.LoadTexture2DFromStreamingAsset(url, (t) =>
              {
-                 if (sr && t)
+                 if (image && t)
                  {
-                     if (sr.texture)
+                     if (image.texture)
                      {
-                         DestroyImmediate(sr.texture, false);
+                         DestroyImmediate(image.texture, false);
                      }
                      t.wrapMode = TextureWrapMode.Clamp;
-                     sr.texture = t;
+                     image.texture = t;
                      t.name = url;
                      if (callBack != null)
                      {
