@@ -33,8 +33,7 @@ namespace JALTARIO
                 {
                     return;
                 }
-                RectTransform transform = mSecondDecoIcons[index];
-                transform.gameObject.SetActive(false);
+                mSecondDecoIcons[index].gameObject.SetActive(false);
                 index++;
             }
         }
@@ -49,8 +48,7 @@ namespace JALTARIO
                 {
                     return;
                 }
-                RectTransform transform = mSecondDecoIcons[index];
-                this.UnlockToolIcons(transform);
+                this.UnlockToolIcons(mSecondDecoIcons[index]);
                 index++;
             }
         }
@@ -60,15 +58,15 @@ namespace JALTARIO
             if (icons)
             {
                 // Inactive icons are included, so hidden deco bars are unlocked too.
-                ToolIconButton[] componentsInChildren = icons.GetComponentsInChildren<ToolIconButton>(true);
+                ToolIconButton[] iconButtons = icons.GetComponentsInChildren<ToolIconButton>(true);
                 int index = 0;
                 while (true)
                 {
-                    if (index >= componentsInChildren.Length)
+                    if (index >= iconButtons.Length)
                     {
                         break;
                     }
-                    componentsInChildren[index].Unlock(false);
+                    iconButtons[index].Unlock(false);
                     index++;
                 }
             }
@@ -145,14 +143,14 @@ namespace JALTARIO
             AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/RopeSwing", 1f, 0f, true);
             // The buttons drop with 0.1 s gaps; the second sound's 0.2 s delay lines up with the
             // last button.
-            Tweener animation1 = this.btnStore.DOAnchorPosY(-60f, 0.2f, false);
-            animation1.SetEase(Ease.OutBack);
-            Tweener animation2 = this.btnHome.DOAnchorPosY(-60f, 0.2f, false);
-            animation2.SetDelay(0.1f);
-            animation2.SetEase(Ease.OutBack);
-            Tweener animation3 = this.btnMoregame.DOAnchorPosY(-170f, 0.2f, false);
-            animation3.SetDelay(0.2f);
-            animation3.SetEase(Ease.OutBack);
+            Tweener storeAnimation = this.btnStore.DOAnchorPosY(-60f, 0.2f, false);
+            storeAnimation.SetEase(Ease.OutBack);
+            Tweener homeAnimation = this.btnHome.DOAnchorPosY(-60f, 0.2f, false);
+            homeAnimation.SetDelay(0.1f);
+            homeAnimation.SetEase(Ease.OutBack);
+            Tweener moregameAnimation = this.btnMoregame.DOAnchorPosY(-170f, 0.2f, false);
+            moregameAnimation.SetDelay(0.2f);
+            moregameAnimation.SetEase(Ease.OutBack);
             AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/RopeSwing", 1f, 0.2f, true);
         }
 
@@ -219,10 +217,10 @@ namespace JALTARIO
             // Timeline: the first bar leaves at 0.4-0.8 s, the second bar enters at 1.0-1.4 s,
             // then the bar slides down from half its height to 0 at 1.4-2.15 s. Each sound delay
             // leads its tween by about 0.1 s.
-            Tweener animation1 = this.firstBar.DOAnchorPosX(-90f, 0.4f, false);
-            animation1.SetDelay(0.4f);
-            animation1.SetEase(Ease.InBack);
-            animation1.OnComplete(() => {
+            Tweener firstBarAnimation = this.firstBar.DOAnchorPosX(-90f, 0.4f, false);
+            firstBarAnimation.SetDelay(0.4f);
+            firstBarAnimation.SetEase(Ease.InBack);
+            firstBarAnimation.OnComplete(() => {
             });
             this.secondBar.gameObject.SetActive(true);
             bar.gameObject.SetActive(true);
@@ -236,18 +234,18 @@ namespace JALTARIO
             this.m_SecondContent.anchoredPosition = Vector2.zero;
             this.secondBar.DOKill(false);
             AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/RopeSwing", 1f, 0.9f, true);
-            Tweener animation2 = this.secondBar.DOAnchorPosX(85f, 0.4f, false);
-            animation2.SetDelay(1f);
-            animation2.SetEase(Ease.OutBack);
-            animation2.OnComplete(() => {
+            Tweener secondBarAnimation = this.secondBar.DOAnchorPosX(85f, 0.4f, false);
+            secondBarAnimation.SetDelay(1f);
+            secondBarAnimation.SetEase(Ease.OutBack);
+            secondBarAnimation.OnComplete(() => {
                 // Input is unblocked when the second bar lands at 1.4 s, while the bar is still
                 // sliding down.
                 BlockLayer.Remove(0f);
             });
             bar.DOKill(false);
-            Tweener animation3 = bar.DOAnchorPosY(0f, 0.75f, false);
-            animation3.SetDelay(1.4f);
-            animation3.SetEase(Ease.InOutSine);
+            Tweener barAnimation = bar.DOAnchorPosY(0f, 0.75f, false);
+            barAnimation.SetDelay(1.4f);
+            barAnimation.SetEase(Ease.InOutSine);
         }
 
         public void HideSecondBar()
@@ -309,10 +307,10 @@ namespace JALTARIO
                 this.firstBar.gameObject.SetActive(true);
                 this.firstBar.DOKill(false);
                 AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/RopeSwing", 1f, 0.9f, true);
-                Tweener animation2 = this.firstBar.DOAnchorPosX(85f, 0.4f, false);
-                animation2.SetDelay(0.9f);
-                animation2.SetEase(Ease.OutBack);
-                animation2.OnComplete(() => {
+                Tweener firstBarAnimation = this.firstBar.DOAnchorPosX(85f, 0.4f, false);
+                firstBarAnimation.SetDelay(0.9f);
+                firstBarAnimation.SetEase(Ease.OutBack);
+                firstBarAnimation.OnComplete(() => {
                     BlockLayer.Remove(0f);
                 });
             }
@@ -389,12 +387,12 @@ namespace JALTARIO
             target.gameObject.SetActive(true);
             if (doFadEffect)
             {
-                RectTransform transform2 = target as RectTransform;
+                RectTransform tool = target as RectTransform;
                 // Same -200 then +200 slide as in ShowUI, so the tool rests where it began.
-                transform2.anchoredPosition = new Vector2(transform2.anchoredPosition.x - 200f, transform2.anchoredPosition.y);
+                tool.anchoredPosition = new Vector2(tool.anchoredPosition.x - 200f, tool.anchoredPosition.y);
                 AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/RopeSwing", 1f, 0f, true);
-                Tweener animation1 = transform2.DOAnchorPosX(transform2.anchoredPosition.x + 200f, 0.5f, false);
-                animation1.SetEase(Ease.OutBack);
+                Tweener toolAnimation = tool.DOAnchorPosX(tool.anchoredPosition.x + 200f, 0.5f, false);
+                toolAnimation.SetEase(Ease.OutBack);
             }
             this.firstBar.Find("Tool" + hideIndex).gameObject.SetActive(false);
             return target;
@@ -405,12 +403,12 @@ namespace JALTARIO
             this.m_Tips.gameObject.SetActive(true);
             // The Vector3 is narrowed to a Vector2, so z is dropped.
             this.m_Tips.anchoredPosition = startPos;
-            Tweener animation1 = this.m_Tips.DOAnchorPos(toPos, tweenTime, false);
+            Tweener tipsAnimation = this.m_Tips.DOAnchorPos(toPos, tweenTime, false);
             // DOTween treats -1 as infinite loops. OnComplete then never runs, and only HideTips
             // hides the arrow. Each loop restarts at startPos.
-            animation1.SetLoops(loopCount);
-            animation1.SetEase(Ease.OutCubic);
-            animation1.OnComplete(delegate {
+            tipsAnimation.SetLoops(loopCount);
+            tipsAnimation.SetEase(Ease.OutCubic);
+            tipsAnimation.OnComplete(delegate {
                 this.m_Tips.gameObject.SetActive(false);
             });
         }
@@ -425,15 +423,15 @@ namespace JALTARIO
             // The object, component, drag script and drag target are switched together, so a
             // sub-tool can never be visible but not draggable. BackPosition returns it to its rest
             // spot when it is enabled.
-            CollisionTriggerTool component = this.firstBar.Find("Tool4/Tool4_" + index).GetComponent<CollisionTriggerTool>();
-            component.gameObject.SetActive(enable);
-            component.enabled = enable;
-            component.drager.enabled = enable;
-            component.SetDragEnable(enable);
-            component.drager.dragTarget.gameObject.SetActive(enable);
+            CollisionTriggerTool subTool = this.firstBar.Find("Tool4/Tool4_" + index).GetComponent<CollisionTriggerTool>();
+            subTool.gameObject.SetActive(enable);
+            subTool.enabled = enable;
+            subTool.drager.enabled = enable;
+            subTool.SetDragEnable(enable);
+            subTool.drager.dragTarget.gameObject.SetActive(enable);
             if (enable)
             {
-                component.drager.BackPosition();
+                subTool.drager.BackPosition();
             }
         }
 
@@ -443,11 +441,11 @@ namespace JALTARIO
         /// </summary>
         public void SetToolEnable(int toolIndex)
         {
-            UGUIDrag component = this.firstBar.Find("Tool" + toolIndex).GetComponent<UGUIDrag>();
-            if (component == null)
+            UGUIDrag drag = this.firstBar.Find("Tool" + toolIndex).GetComponent<UGUIDrag>();
+            if (drag == null)
             {
-                UITouchScale scale2 = this.firstBar.Find("Tool" + toolIndex).GetComponent<UITouchScale>();
-                if (scale2 != null)
+                UITouchScale touchScale = this.firstBar.Find("Tool" + toolIndex).GetComponent<UITouchScale>();
+                if (touchScale != null)
                 {
                     this.firstBar.Find("Tool" + toolIndex).GetComponent<UITouchScale>().enabled = true;
                     this.firstBar.Find("Tool" + toolIndex + "/DragTarget").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
@@ -468,11 +466,11 @@ namespace JALTARIO
         /// </summary>
         public void SetToolDisable(int toolIndex)
         {
-            UGUIDrag component = this.firstBar.Find("Tool" + toolIndex).GetComponent<UGUIDrag>();
-            if (component == null)
+            UGUIDrag drag = this.firstBar.Find("Tool" + toolIndex).GetComponent<UGUIDrag>();
+            if (drag == null)
             {
-                UITouchScale scale2 = this.firstBar.Find("Tool" + toolIndex).GetComponent<UITouchScale>();
-                if (scale2 != null)
+                UITouchScale touchScale = this.firstBar.Find("Tool" + toolIndex).GetComponent<UITouchScale>();
+                if (touchScale != null)
                 {
                     this.firstBar.Find("Tool" + toolIndex).GetComponent<UITouchScale>().enabled = false;
                     this.firstBar.Find("Tool" + toolIndex + "/DragTarget").GetComponent<Image>().color = new Color(0.5f, 0.5f, 0.5f, 1f);
