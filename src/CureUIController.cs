@@ -346,7 +346,7 @@ namespace JALTARIO
 
         public void ShowCombHairPopup(Transform btn)
         {
-            BasePopUp.Show<MakeHairPopup>("CombHairPopup", btn, null);
+            BasePopUp.Show<CombHairPopup>("CombHairPopup", btn, null);
         }
 
         public ConnectLinePopup ShowConnectLinePopup(Transform btn)
