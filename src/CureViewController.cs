@@ -139,8 +139,8 @@ namespace JALTARIO
             yield return new WaitForSeconds(3f);
             tool.drager.dragTarget.GetComponentInChildren<ParticleSystem>().Stop();
             // The returned tool is placed where the used tool was, so it appears to replace it.
-            Transform tool2 = CurePageManager.Instance.uiController.ShowTool(6, 1, false);
-            tool2.position = tool.transform.position;
+            Transform tool6 = CurePageManager.Instance.uiController.ShowTool(6, 1, false);
+            tool6.position = tool.transform.position;
 
 
             tool.enabled = true;
@@ -844,7 +844,7 @@ namespace JALTARIO
         public static bool s_LightIsSet = false;
         private Transform m_PathPoint;
 
-        private int m_HoverCupCpunt;
+        private int m_HoverCupCount;
         public void OnCupStartDrag()
         {
             CurePageManager.Instance.storyController.m_StoryAnimator.transform.Find("DragCupTips").gameObject.SetActive(false);
@@ -863,11 +863,11 @@ namespace JALTARIO
             {
                 CurePageManager.Instance.storyController.m_StoryAnimator.transform.GetComponent<AnimatorEventTool>().PlaySkeletonAnimation("Kimberty|5-breath|1");
             }
-            m_HoverCupCpunt++;
+            m_HoverCupCount++;
             CurePageManager.Instance.quanpingParticle.Play();
             AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/magic");
             // After two cups have been delivered, the story animator runs at normal speed.
-            if (m_HoverCupCpunt >= 2)
+            if (m_HoverCupCount >= 2)
             {
                 CurePageManager.Instance.storyController.m_StoryAnimator.speed = 1f;
             }
