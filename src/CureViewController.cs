@@ -147,12 +147,12 @@ namespace JALTARIO
             tool.drager.BackPosition();
             tool.drager.SetDefaultPosition();
 
-            // This yoyo tint loops forever. It has to be killed at 153 before the colour is reset,
+            // This yoyo tint loops forever. It has to be killed below before the colour is reset,
             // or the running tween would overwrite the white.
             target.GetComponent<Image>().DOColor(new Color(0.8f, 0.8f, 0.8f), 0.3f).SetLoops(-1, LoopType.Yoyo);
             tool.currentCollider.transform.parent.Find("TouchTips").gameObject.SetActive(true);
             // Input is unblocked only while waiting for the player's tap. The block is shown again
-            // at 147 and removed at 165.
+            // after the tap and removed at the end.
             BlockLayer.Remove();
             // Polls every frame until OnTool1Step2Click sets the flag. The flag is only ever set
             // to true in this class, so once pressed, any later run of this coroutine passes
@@ -247,7 +247,7 @@ namespace JALTARIO
                 //隐藏镊子，出现调色板
                 CurePageManager.Instance.uiController.ShowSecondBar(0);
                 // OnTool2Back unsubscribes itself when the return tween ends. It zooms out,
-                // restores the tool's alpha and removes the block shown at 216.
+                // restores the tool's alpha and removes the block shown above.
                 tool.drager.BackPosition();
                 tool.drager.OnTweenOverAction += OnTool2Back;
 
@@ -532,8 +532,8 @@ namespace JALTARIO
             tool.drager.dragTarget.GetComponent<RectTransform>().DOJump(tool.currentCollider.transform.position, 1f, 1, 0.4f);
             tool.drager.dragTarget.DOScale(Vector3.one * 0.4f, 0.4f);
             yield return new WaitForSeconds(0.4f);
-            // OnTool6Complete shows its own block and removes it after 1 s. The block from 483 is
-            // removed by OnTool6Back when the tool has returned.
+            // OnTool6Complete shows its own block and removes it after 1 s. The block from
+            // OnTool6Hover is removed by OnTool6Back when the tool has returned.
             OnTool6Complete();
             tool.drager.BackPosition();
             tool.drager.SetDefaultPosition();
@@ -704,7 +704,7 @@ namespace JALTARIO
                 bgPaintSprite.sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f);
                 // Fits the painted sprite to the screen's short side. At 768x1136 the two ratios
                 // match, so the height branch gives 1136/1136/0.94 ≈ 1.064 on x and 1/1.4 ≈ 0.714
-                // on y. At 1536x2048 the ratio is 1.333, below 1.479, so the width branch at 658
+                // on y. At 1536x2048 the ratio is 1.333, below 1.479, so the width branch
                 // gives 768/1536/0.94 ≈ 0.532 on x and ≈ 0.357 on y.
                 float scaleRatio = 1136f / Screen.height / 0.94f;
                 float scaleRatio2 = 1136f / Screen.height / 1.4f;
