@@ -105,8 +105,7 @@ namespace JALTARIO
 			// OnComplete, so it can be used again.
 			tool.SetDragEnable(false);
             var s = DOTween.Sequence();
-            var door = tool.currentCollider.transform;
-            s.Append(tool.drager.dragTarget.DOMove(door.position, 0.4f));
+            s.Append(tool.drager.dragTarget.DOMove(tool.currentCollider.transform.position, 0.4f));
             s.Play();
             BlockLayer.Show("BlockLayer2");
             s.OnComplete(() =>
@@ -163,8 +162,7 @@ namespace JALTARIO
 			tool.enabled = false;
 			tool.SetDragEnable(false);
             var s = DOTween.Sequence();
-            var door = tool.currentCollider.transform;
-            s.Append(tool.drager.dragTarget.DOMove(door.position, 0.4f));
+            s.Append(tool.drager.dragTarget.DOMove(tool.currentCollider.transform.position, 0.4f));
             s.Play();
             BlockLayer.Show("BlockLayer2");
             s.OnComplete(() =>
@@ -204,8 +202,7 @@ namespace JALTARIO
 			tool.enabled = false;
 			tool.SetDragEnable(false);
             var s = DOTween.Sequence();
-            var door = tool.currentCollider.transform;
-            s.Append(tool.drager.dragTarget.DOMove(door.position, 0.4f));
+            s.Append(tool.drager.dragTarget.DOMove(tool.currentCollider.transform.position, 0.4f));
             s.Play();
             BlockLayer.Show("BlockLayer2");
             s.OnComplete(() =>
@@ -300,12 +297,12 @@ namespace JALTARIO
         IEnumerator PlayTool4HoverAnim(CollisionTriggerTool tool)
         {
 			var target = tool.drager.dragTarget;
-			var t = m_MainRole.Find ("slots/zui0/Zui4");
-			t.gameObject.SetActive (true);
+			var mouth = m_MainRole.Find ("slots/zui0/Zui4");
+			mouth.gameObject.SetActive (true);
 			// The mouth sprite starts transparent and fades in from 0.4 s to 1.4 s, while the five
 			// moves take 2 s.
-			t.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
-			t.GetComponent<SpriteRenderer>().DOFade (1, 1).SetDelay(0.4f);
+			mouth.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
+			mouth.GetComponent<SpriteRenderer>().DOFade (1, 1).SetDelay(0.4f);
 
             // The collider needs children Pos1 to Pos5, or Find returns null and the move throws.
             for (int i = 1; i <= 5; i++)
@@ -352,8 +349,7 @@ namespace JALTARIO
         public void OnTool5Hover(CollisionTriggerTool tool)
         {
 			tool.HideDraggingTip();
-            var obj = m_MainRole.Find("slots/yanlei");
-            var slot = obj.GetComponent<Slot>();
+            var slot = m_MainRole.Find("slots/yanlei").GetComponent<Slot>();
             var color = slot.color;
             // Each hover call takes 0.01 alpha off the tear slot, so clearing it from 1.0 takes
             // about 100 calls.
