@@ -74,7 +74,6 @@ namespace JALTARIO
             onCloseEvent.AddListener(() => {
                 if (MakeupPageManager.Instance)
                     MakeupPageManager.Instance.gameViewController.Tool4Complete();
-                ;
             });
             BlockLayer.Remove();
         }
@@ -82,8 +81,8 @@ namespace JALTARIO
         public void OnTool1Hover(CollisionTriggerTool tool)
         {
             tool.HideDraggingTip();
-            var obj = tool.currentCollider.transform.parent.GetComponent<Image>();
-            var color = obj.color;
+            var tarnish = tool.currentCollider.transform.parent.GetComponent<Image>();
+            var color = tarnish.color;
             // This runs once per hover call and lowers alpha by 0.01 each time. From 1.0 it takes
             // about 90 calls to reach 0.1.
             color.a = color.a - 0.01f;
@@ -98,7 +97,7 @@ namespace JALTARIO
                 ShowTool(1);
                 HideTool(0);
             }
-            obj.color = color;
+            tarnish.color = color;
         }
 
         public void OnTool2Hover(CollisionTriggerTool tool)
@@ -155,8 +154,8 @@ namespace JALTARIO
             GamePageManager.gamePageInstance.quanpingsmallParticle.Play();
             AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/shiny");
 
-			var objName = "Level_Makeup/MakeRingPopup/ring2.png";
-			StartCoroutine (LoadSpriteAndReplace (objName, m_Ring));
+			var path = "Level_Makeup/MakeRingPopup/ring2.png";
+			StartCoroutine (LoadSpriteAndReplace (path, m_Ring));
 
             ShowTool(2);
 			HideTool(1);
