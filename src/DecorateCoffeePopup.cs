@@ -164,11 +164,11 @@ namespace JALTARIO
                         1 << LayerMask.NameToLayer("UI"));
                     if (rets == null || rets.Length == 0)
                     {
-                        Transform temp = obj.transform;
+                        Transform droppedSticker = obj.transform;
                         Destroy(obj);
-                        temp.DOScale(Vector3.zero, .5f).SetEase(Ease.InBack).OnComplete(() =>
+                        droppedSticker.DOScale(Vector3.zero, .5f).SetEase(Ease.InBack).OnComplete(() =>
                         {
-                            Destroy(temp.gameObject);
+                            Destroy(droppedSticker.gameObject);
                         });
                     }
                 };
@@ -298,7 +298,6 @@ namespace JALTARIO
 
             onCloseEvent.AddListener(() =>
             {
-                var brush = m_Cream.transform.parent.GetComponent<RectTransform>();
                 // The sprites are read when the close event fires; a cleared (hidden) cream or
                 // sprinkle passes none.
                 MakeupPageManager.Instance.gameViewController.Tool1Complete(m_Cream.gameObject.activeSelf ? m_Cream.sprite : null, m_Sprinkle.gameObject.activeSelf ? m_Sprinkle.sprite : null, m_Straw.sprite);
