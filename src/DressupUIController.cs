@@ -107,8 +107,8 @@ namespace JALTARIO
 			if (icons)
 			{
 				// Inactive children are included, so icons on a hidden bar are unlocked too.
-				ToolIconButton[] ary = icons.GetComponentsInChildren<ToolIconButton>(true);
-				foreach (ToolIconButton toolIcon in ary)
+				ToolIconButton[] toolIcons = icons.GetComponentsInChildren<ToolIconButton>(true);
+				foreach (ToolIconButton toolIcon in toolIcons)
 				{
 					toolIcon.Unlock(false);
 				}
@@ -168,10 +168,10 @@ namespace JALTARIO
 			// and slides back 200 below, so a child at x = 40 starts at -160 and ends at 40.
 			for (var ii = 1; ii < firstBar.childCount && ii < 7; ii += 1)
 			{
-				var tmp = firstBar.GetChild(ii) as RectTransform;
-				var v2 = tmp.anchoredPosition;
+				var child = firstBar.GetChild(ii) as RectTransform;
+				var v2 = child.anchoredPosition;
 				v2.x -= 200f;
-				tmp.anchoredPosition = v2;
+				child.anchoredPosition = v2;
 			}
 
 			yield return new WaitForSeconds(0.4f);
@@ -375,15 +375,15 @@ namespace JALTARIO
 
 		public void ShowTool(int showIndex, int hideIndex)
 		{
-			var t = firstBar.Find("Tool" + showIndex);
-			t.gameObject.SetActive(true);
-			var tmp = t as RectTransform;
-			var v2 = tmp.anchoredPosition;
+			var tool = firstBar.Find("Tool" + showIndex);
+			tool.gameObject.SetActive(true);
+			var showTool = tool as RectTransform;
+			var v2 = showTool.anchoredPosition;
 			// The net position is unchanged, and the hidden tool vanishes without animation.
 			v2.x -= 200f;
-			tmp.anchoredPosition = v2;
+			showTool.anchoredPosition = v2;
 			AudioManager.Instance.PlaySoundEffect("JALTARIO/UI/RopeSwing");
-			tmp.DOAnchorPosX(tmp.anchoredPosition.x + 200f, 0.5f).SetEase(Ease.OutBack);
+			showTool.DOAnchorPosX(showTool.anchoredPosition.x + 200f, 0.5f).SetEase(Ease.OutBack);
 			firstBar.Find("Tool" + hideIndex).gameObject.SetActive(false);
 		}
 
@@ -550,20 +550,20 @@ namespace JALTARIO
 		/// </summary>
 		public void CreateStarEffect(Vector3 startPos, int lightIndex)
 		{
-			var tmp =  GameObject.Instantiate(Resources.Load<Transform>("StarEffect")) as Transform;
-			var go = GameObject.FindGameObjectWithTag("Canvas");
-			tmp.SetParent(go.transform);
-			tmp.localScale = Vector3.one;
-			tmp.position = startPos;
+			var star =  GameObject.Instantiate(Resources.Load<Transform>("StarEffect"));
+			var canvas = GameObject.FindGameObjectWithTag("Canvas");
+			star.SetParent(canvas.transform);
+			star.localScale = Vector3.one;
+			star.position = startPos;
 
 			// LightN must exist under the progress bar root.
-			Transform t = m_TakePhptpGameProgressBarRoot.Find("Light" + lightIndex);
+			Transform light = m_TakePhptpGameProgressBarRoot.Find("Light" + lightIndex);
 			// The star flies for 1.2 s, then is stopped and destroyed 2 s later, about 3.2 s in
 			// all.
-			tmp.DOMove(t.position, 1.2f).OnComplete(() =>
+			star.DOMove(light.position, 1.2f).OnComplete(() =>
 			{
-				tmp.GetComponent<Particle2DUGUI>().Stop(false);
-				Destroy(tmp.gameObject, 2f);
+				star.GetComponent<Particle2DUGUI>().Stop(false);
+				Destroy(star.gameObject, 2f);
 			});
 		}
 	}
