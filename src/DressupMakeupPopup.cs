@@ -114,10 +114,10 @@ namespace JALTARIO
             // parented into it.
             if (secondContent.childCount > 0)
             {
-                RectTransform t = secondContent.GetChild(0) as RectTransform;
-                t.SetParent(transform);
+                RectTransform child = secondContent.GetChild(0) as RectTransform;
+                child.SetParent(transform);
                 // The old bar stays active but is parked off-screen under the popup.
-                t.anchoredPosition = new Vector2(2000, 2000);
+                child.anchoredPosition = new Vector2(2000, 2000);
             }
         }
 
