@@ -37,10 +37,10 @@ namespace JALTARIO
         {
             if (icons)
             {
-                ToolIconButton[] btns = icons.GetComponentsInChildren<ToolIconButton>(true);
-                foreach (var i in btns)
+                ToolIconButton[] toolIcons = icons.GetComponentsInChildren<ToolIconButton>(true);
+                foreach (var toolIcon in toolIcons)
                 {
-                    i.Unlock(false);
+                    toolIcon.Unlock(false);
                 }
             }
         }
@@ -312,7 +312,7 @@ namespace JALTARIO
         #endregion
         
 
-        #region MyRegion
+        #region Tools
         public void SetToolEnable(int toolIndex)
         {
             // A UGUIDrag takes precedence, and UITouchScale is tried only when there is none. A
