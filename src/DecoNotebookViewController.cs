@@ -84,13 +84,13 @@ namespace JALTARIO
             // gives index 3; any other suffix throws when parsed.
             int index = int.Parse(tool.gameObject.name.Substring(4));
             // The collider's parent name must have a number after its first '_'; that number is
-            // 1-based, so maxIndex - 1 selects the entry in m_WordMask.
-            int maxIndex = int.Parse(tool.currentCollider.transform.parent.name.Split('_')[1]);
+            // 1-based, so wordNumber - 1 selects the entry in m_WordMask.
+            int wordNumber = int.Parse(tool.currentCollider.transform.parent.name.Split('_')[1]);
             Transform target = tool.currentCollider.transform;
             // Runs alongside the trace below. Both use childCount steps of 0.1s, so the mask
             // finishes widening as the pencil reaches the last point, e.g. 8 points widen it by
             // 0.1 each over 0.8s.
-            StartCoroutine(ClearWordMase(maxIndex - 1, target.childCount));
+            StartCoroutine(ClearWordMase(wordNumber - 1, target.childCount));
             AudioManager.Instance.PlayMusic("JALTARIO/UI/pencil", 1, true,false,true);
             for (int i = 0; i < target.childCount; i++)
             {
@@ -129,10 +129,10 @@ namespace JALTARIO
         public IEnumerator ClearWordMase(int index, int totalStep)
         {
             // Width grows toward 0.8 in equal steps; a mask already at 0.8 or wider is left as is.
-            float delata = 0.8f / totalStep;
+            float delta = 0.8f / totalStep;
             while(m_WordMask[index].maskSize.width < 0.8f)
             {
-                m_WordMask[index].maskSize.width += delata;
+                m_WordMask[index].maskSize.width += delta;
                 yield return new WaitForSeconds(0.1f);
             }
         }
@@ -182,7 +182,7 @@ namespace JALTARIO
         public IEnumerator PlayWordDecoHoverAnim(CollisionTriggerTool tool)
         {
             int index = int.Parse(tool.gameObject.name.Substring(4));
-            int maxIndex = int.Parse(tool.currentCollider.transform.parent.name.Split('_')[1]);
+            int wordNumber = int.Parse(tool.currentCollider.transform.parent.name.Split('_')[1]);
             Transform target = tool.currentCollider.transform;
             tool.drager.dragTarget.transform.DOMove(target.position, 0.5f);
             tool.drager.dragTarget.transform.DOLocalRotate(target.localEulerAngles, 0.5f);
@@ -455,11 +455,11 @@ namespace JALTARIO
                 // aspect the height rule gives scaleX 1/0.94 = 1.064 and scaleY 1/1.4 = 0.714.
                 float scaleX = 1136f / Screen.height / 0.94f;
                 float scaleY = 1136f / Screen.height / 1.4f;
-                float portarit = 1.4791666f;
+                float portrait = 1.4791666f;
                 float ratio = (float)Screen.height / (float)Screen.width;
                 // Screens relatively wider than the reference, e.g. 768x1024 with ratio 1.333,
                 // scale by width instead.
-                if (ratio < portarit)
+                if (ratio < portrait)
                 {
                     scaleX = 768f / Screen.width / 0.94f;
                     scaleY = 768f / Screen.width / 1.4f;
