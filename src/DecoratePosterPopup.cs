@@ -119,10 +119,10 @@ namespace JALTARIO
         {
             if (secondContent.childCount > 0)
             {
-                var cache = secondContent.GetChild(0) as RectTransform;
-                cache.SetParent(transform);
-                cache.anchoredPosition = new Vector2(2000, 2000);
-                cache.gameObject.SetActive(false);
+                var child = secondContent.GetChild(0) as RectTransform;
+                child.SetParent(transform);
+                child.anchoredPosition = new Vector2(2000, 2000);
+                child.gameObject.SetActive(false);
             }
         }
 
@@ -183,11 +183,11 @@ namespace JALTARIO
                     var cols = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("UI"));
                     if (cols == null || cols.Length == 0)
                     {
-                        var temp = obj.transform;
+                        var stickerTransform = obj.transform;
                         Destroy(obj);
-                        temp.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack).OnComplete(() =>
+                        stickerTransform.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack).OnComplete(() =>
                         {
-                            Destroy(temp.gameObject);
+                            Destroy(stickerTransform.gameObject);
                         });
                     }
                 };
@@ -199,8 +199,8 @@ namespace JALTARIO
                     var cols = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("UI"));
                     if (cols == null || cols.Length == 0)
                     {
-                        float val = Mathf.Sin(Time.frameCount) * 0.1f;
-                        drager.transform.localScale = Vector3.one + new Vector3(val, val, 0);
+                        float wobble = Mathf.Sin(Time.frameCount) * 0.1f;
+                        drager.transform.localScale = Vector3.one + new Vector3(wobble, wobble, 0);
                     }
                     else
                     {
