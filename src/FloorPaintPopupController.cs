@@ -110,10 +110,10 @@ namespace JALTARIO
         {
             if (secondContent.childCount > 0)
             {
-                var cache = secondContent.GetChild(0) as RectTransform;
-                cache.SetParent(transform);
-                cache.anchoredPosition = new Vector2(2000, 2000);
-                cache.gameObject.SetActive(false);
+                var child = secondContent.GetChild(0) as RectTransform;
+                child.SetParent(transform);
+                child.anchoredPosition = new Vector2(2000, 2000);
+                child.gameObject.SetActive(false);
             }
         }
 
@@ -258,11 +258,11 @@ namespace JALTARIO
                     var cols = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("UI"));
                     if (cols == null || cols.Length == 0)
                     {
-                        var temp = obj.transform;
+                        var stickerTransform = obj.transform;
                         Destroy(obj);
-                        temp.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack).OnComplete(() =>
+                        stickerTransform.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack).OnComplete(() =>
                         {
-                            Destroy(temp.gameObject);
+                            Destroy(stickerTransform.gameObject);
                         });
                     }
                 };
@@ -272,8 +272,8 @@ namespace JALTARIO
                     var cols = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("UI"));
                     if (cols == null || cols.Length == 0)
                     {
-                        float val = Mathf.Sin(Time.frameCount) * 0.1f;
-                        drager.transform.localScale = Vector3.one + new Vector3(val, val, 0);
+                        float wobble = Mathf.Sin(Time.frameCount) * 0.1f;
+                        drager.transform.localScale = Vector3.one + new Vector3(wobble, wobble, 0);
                     }
                     else
                     {
@@ -303,10 +303,10 @@ namespace JALTARIO
                 // last, is nearest the camera. With 3 stickers it ends at z = -0.002.
                 for (int i = 0; i < stickerContainer.childCount; i++)
                 {
-                    var tempTransform = stickerContainer.GetChild(i);
-                    var localPos = tempTransform.localPosition;
+                    var child = stickerContainer.GetChild(i);
+                    var localPos = child.localPosition;
                     localPos.z = -i * 0.001f;
-                    tempTransform.localPosition = localPos;
+                    child.localPosition = localPos;
                 }
             }
         }
@@ -357,13 +357,13 @@ namespace JALTARIO
         {
             paintCanvas.ClearCanvas();
 
-            List<GameObject> tempList = new List<GameObject>();
+            List<GameObject> stickers = new List<GameObject>();
             for (int i = 0; i < stickerContainer.childCount; i++)
             {
-                tempList.Add(stickerContainer.GetChild(i).gameObject);
+                stickers.Add(stickerContainer.GetChild(i).gameObject);
             }
 
-            foreach (var obj in tempList)
+            foreach (var obj in stickers)
             {
                 Destroy(obj);
             }
