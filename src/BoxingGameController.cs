@@ -59,8 +59,7 @@ namespace JALTARIO
         {
             for (int i = 0; i < m_SpriteRendererList.Length; i++)
             {
-                var group = m_SpriteRendererList[i].m_SpriteRenderer;
-                group.sprite = BasePageManager.loadedSprite[m_SpriteRendererList[i].ImageName];
+                m_SpriteRendererList[i].m_SpriteRenderer.sprite = BasePageManager.loadedSprite[m_SpriteRendererList[i].ImageName];
             }
 
             for (int i = 0; i < m_CustomMaterialInfoList.Length; i++)
@@ -108,13 +107,13 @@ namespace JALTARIO
             tool.SetDragEnable(false);
             tool.enabled = false;
 
-            Sequence s1 = DOTween.Sequence();
+            Sequence seq = DOTween.Sequence();
 
             Transform col = tool.currentCollider.transform;
-            s1.Append(tool.drager.dragTarget.DOMove(col.position, 0.2f)).Play();
+            seq.Append(tool.drager.dragTarget.DOMove(col.position, 0.2f)).Play();
             tool.HideDraggingTip();
 
-            s1.OnComplete(() =>
+            seq.OnComplete(() =>
             {
                 BoxingPageManager.Instance.m_UiController.ShowSecondBar(0);
                 tool.drager.BackPosition();
@@ -144,7 +143,7 @@ namespace JALTARIO
 
         public void ShowClearClosetPopup(Transform pos)
         {
-            ClearClosetPopup popup = BasePopUp.Show<ClearClosetPopup>("ClearClosetPopup", pos);
+            BasePopUp.Show<ClearClosetPopup>("ClearClosetPopup", pos);
         }
 
         #endregion
@@ -171,7 +170,7 @@ namespace JALTARIO
 
         public void ShowMakeHairPopup(Transform pos)
         {
-            MakeHairPopup popup = BasePopUp.Show<MakeHairPopup>("MakeHairPopup", pos);
+            BasePopUp.Show<MakeHairPopup>("MakeHairPopup", pos);
         }
 
         public IEnumerator PlayTool2HoverAnim(CollisionTriggerTool tool)
@@ -238,13 +237,13 @@ namespace JALTARIO
             tool.SetDragEnable(false);
             tool.enabled = false;
 
-            Sequence s1 = DOTween.Sequence();
+            Sequence seq = DOTween.Sequence();
 
             Transform col = tool.currentCollider.transform;
-            s1.Append(tool.drager.dragTarget.DOMove(col.position, 0.2f)).Play();
+            seq.Append(tool.drager.dragTarget.DOMove(col.position, 0.2f)).Play();
             tool.HideDraggingTip();
 
-            s1.OnComplete(() =>
+            seq.OnComplete(() =>
             {
                 ShowShouTao();
 
@@ -286,13 +285,13 @@ namespace JALTARIO
             tool.SetDragEnable(false);
             tool.enabled = false;
 
-            Sequence s1 = DOTween.Sequence();
+            Sequence seq = DOTween.Sequence();
 
             Transform col = tool.currentCollider.transform;
-            s1.Append(tool.drager.dragTarget.DOMove(col.position, 0.2f)).Play();
+            seq.Append(tool.drager.dragTarget.DOMove(col.position, 0.2f)).Play();
             tool.HideDraggingTip();
 
-            s1.OnComplete(() =>
+            seq.OnComplete(() =>
             {
                 ShowShaBao();
                 BoxingPageManager.Instance.m_UiController.HideFirstBar();
@@ -575,13 +574,13 @@ namespace JALTARIO
             tool.SetDragEnable(false);
             tool.enabled = false;
 
-            Sequence s1 = DOTween.Sequence();
+            Sequence seq = DOTween.Sequence();
 
             Transform col = tool.currentCollider.transform;
-            s1.Append(tool.drager.dragTarget.DOMove(col.position, 0.2f)).Play();
+            seq.Append(tool.drager.dragTarget.DOMove(col.position, 0.2f)).Play();
             tool.HideDraggingTip();
 
-            s1.OnComplete(() =>
+            seq.OnComplete(() =>
             {
                 ShowShaBaoDeco();
                 Tool4Complete();
