@@ -64,14 +64,14 @@ namespace JALTARIO
         protected override void OnLoadingRemoved()
         {
             ModuleManager.Instance.EnterModule("comb1.0_noncore_boxing",false);
-            string[] intorString = { "Day 6\n\nHarry's girlfriend is Karlie, the top model Karlie. I am so jealous of her. I feel I can't focus on my job now, I need to let it go!", "JALTARIO/Level_Boxing/o40", "9.2" };
-            IntroPopup intor = IntroPopup.CreateIntro(intorString);
+            string[] introText = { "Day 6\n\nHarry's girlfriend is Karlie, the top model Karlie. I am so jealous of her. I feel I can't focus on my job now, I need to let it go!", "JALTARIO/Level_Boxing/o40", "9.2" };
+            IntroPopup intro = IntroPopup.CreateIntro(introText);
             // The intro starts only after the scene-lock callback fires. The opening story starts
             // when the intro closes, and gameplay when the story ends or is skipped.
             ShowSceneLock(UnlockManager.LEVEL_NAME_LIST[UnlockManager.LEVEL_6], () =>
                  {
-                     intor.StartIntro();
-                     intor.onCloseEvent.AddListener(() => { m_StoryController.PlayStartStory(); });
+                     intro.StartIntro();
+                     intro.onCloseEvent.AddListener(() => { m_StoryController.PlayStartStory(); });
                  });
         }
 
@@ -147,7 +147,7 @@ namespace JALTARIO
             yield return new WaitForSeconds(2f);
             BlockLayer.Remove();
 
-            PresentPopupController presentPop = BasePopUp.Show<PresentPopupController>("PresentPopup");
+            BasePopUp.Show<PresentPopupController>("PresentPopup");
         }
 
         public void ShowEndStory()
