@@ -88,7 +88,7 @@ namespace JALTARIO
                         StartCoroutine(Complete());
                     }
 
-                    Transform p = m_TargetPoints.Find(part.name);
+                    Transform targetPoint = m_TargetPoints.Find(part.name);
                     part.gameObject.SetActive(false);
                 }
                 );

@@ -108,7 +108,7 @@ namespace JALTARIO
                     StartCoroutine(Complete());
                 }
 
-                Transform temp = m_TargetPoints.Find(part.name);
+                Transform targetPoint = m_TargetPoints.Find(part.name);
                 part.gameObject.SetActive(false);
                 // Every piece name must have a child with the same name under m_TopPartsRoot,
                 // because the result of Find is used without a null check.
