@@ -257,9 +257,8 @@ namespace JALTARIO
 
             int width = BoxingGameController.s_CakeCardWidth;
             int height = BoxingGameController.s_CakeCardHeight;
-            byte[] textureData = m_CardData;
             Texture2D newTex = new Texture2D(width, height);
-            newTex.LoadImage(textureData);
+            newTex.LoadImage(m_CardData);
 
             return newTex;
         }
