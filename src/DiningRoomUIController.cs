@@ -278,44 +278,37 @@ namespace JALTARIO
 		// show popup
 		public Puzzle4Popup ShowCupCakePopup(Transform btn)
 		{
-			Puzzle4Popup popup = BasePopUp.Show<Puzzle4Popup>("Puzzle4Popup_CupCake", btn, null);
-			return popup;
+			return BasePopUp.Show<Puzzle4Popup>("Puzzle4Popup_CupCake", btn, null);
 		}
 
 		public StarGamePopup ShowStarGamePopup(Transform btn)
 		{
-			StarGamePopup popup = BasePopUp.Show<StarGamePopup>("StarGamePopup", btn, null);
-			return popup;
+			return BasePopUp.Show<StarGamePopup>("StarGamePopup", btn, null);
 		}
 
 		public ActionGamePopup ShowActionGamePopup(Transform btn)
 		{
-			ActionGamePopup popup = BasePopUp.Show<ActionGamePopup>("ActionGamePopup", btn, null);
-			return popup;
+			return BasePopUp.Show<ActionGamePopup>("ActionGamePopup", btn, null);
 		}
 
 		public MakeSandwichPopup ShowMakeSandwichPopup(Transform btn)
 		{
-			MakeSandwichPopup popup = BasePopUp.Show<MakeSandwichPopup>("MakeSandwichPopup", btn, null);
-			return popup;
+			return BasePopUp.Show<MakeSandwichPopup>("MakeSandwichPopup", btn, null);
 		}
 
 		public NoteBookPopup ShowMakeNoteBookPopup(Transform btn)
 		{
-			NoteBookPopup popup = BasePopUp.Show<NoteBookPopup>("NoteBookPopup", btn, null);
-			return popup;
+			return BasePopUp.Show<NoteBookPopup>("NoteBookPopup", btn, null);
 		}
 
 		public MakeSaladPopup ShowMakeSaladPopup(Transform btn)
 		{
-			MakeSaladPopup popup = BasePopUp.Show<MakeSaladPopup>("MakeSaladPopup", btn, null);
-			return popup;
+			return BasePopUp.Show<MakeSaladPopup>("MakeSaladPopup", btn, null);
 		}
 
 		public DecorateCupcakePopup ShowDecorateCupcakePopup(Transform btn)
 		{
-			DecorateCupcakePopup popup = BasePopUp.Show<DecorateCupcakePopup>("DecorateCupcakePopup", btn, null);
-			return popup;
+			return BasePopUp.Show<DecorateCupcakePopup>("DecorateCupcakePopup", btn, null);
 		}
 
 		public void FlashWhite(float fadeInTime = 0.8f, float fadeOutTime = 0.8f)
@@ -347,9 +340,9 @@ namespace JALTARIO
 
 		public void ShowTool(int showIndex, int hideIndex)
 		{
-			Transform obj = firstBar.Find("Tool" + showIndex);
-			obj.gameObject.SetActive(true);
-			RectTransform child = obj as RectTransform;
+			Transform tool = firstBar.Find("Tool" + showIndex);
+			tool.gameObject.SetActive(true);
+			RectTransform child = tool as RectTransform;
 			Vector2 pos = child.anchoredPosition;
 			pos.x -= 200;
 			child.anchoredPosition = pos;
