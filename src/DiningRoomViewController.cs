@@ -112,16 +112,16 @@ namespace JALTARIO
             tool.enabled = false;
             tool.SetDragEnable(false);
             tool.HideDraggingTip();
-            Transform t = tool.drager.dragTarget;
+            Transform target = tool.drager.dragTarget;
 
             // Drop flow: while the tool flies to the collider and fades out, drag is locked and a
             // block layer is shown. On completion the popup opens and the tool flies back.
             // OnTool2Back, subscribed only for this return, then restores its alpha and removes
             // the block layer.
             Sequence seq = DOTween.Sequence();
-            t.GetComponent<Image>().DOFade(0.0f, 0.4f);
-            t.DOScale(Vector3.one, 0.4f);
-            seq.Append(t.DOMove(tool.currentCollider.transform.position, 0.4f));
+            target.GetComponent<Image>().DOFade(0.0f, 0.4f);
+            target.DOScale(Vector3.one, 0.4f);
+            seq.Append(target.DOMove(tool.currentCollider.transform.position, 0.4f));
             seq.Play();
             BlockLayer.Show("BlockLayer2");
 
@@ -145,8 +145,8 @@ namespace JALTARIO
 
         private void OnTool3Back(UGUIDrag drager)
         {
-            Transform t = drager.dragTarget;
-            t.GetComponent<Image>().DOFade(1.0f, 0.1f);
+            Transform target = drager.dragTarget;
+            target.GetComponent<Image>().DOFade(1.0f, 0.1f);
             drager.OnTweenOverAction -= OnTool3Back;
             BlockLayer.Remove();
         }
@@ -156,12 +156,12 @@ namespace JALTARIO
             tool.enabled = false;
             tool.SetDragEnable(false);
             tool.HideDraggingTip();
-            Transform t = tool.drager.dragTarget;
+            Transform target = tool.drager.dragTarget;
 
             Sequence seq = DOTween.Sequence();
-            t.GetComponent<Image>().DOFade(0.0f, 0.4f);
-            t.DOScale(Vector3.one, 0.4f);
-            seq.Append(t.DOMove(tool.currentCollider.transform.position, 0.4f));
+            target.GetComponent<Image>().DOFade(0.0f, 0.4f);
+            target.DOScale(Vector3.one, 0.4f);
+            seq.Append(target.DOMove(tool.currentCollider.transform.position, 0.4f));
             seq.AppendCallback(() =>
             {
                 AudioManager.Instance.PlaySoundEffect("Common/drink_pick");
@@ -208,7 +208,7 @@ namespace JALTARIO
             salad.localPosition = Vector3.zero;
         }
 
-        bool m_Tool4IsFristSet = true;
+        bool m_Tool4IsFirstSet = true;
 
         [Space]
         public SpriteRendererInfo[] m_SpriteRendererList;
@@ -252,12 +252,12 @@ namespace JALTARIO
             tool.enabled = false;
             tool.SetDragEnable(false);
             tool.HideDraggingTip();
-            Transform t = tool.drager.dragTarget;
+            Transform target = tool.drager.dragTarget;
 
             Sequence seq = DOTween.Sequence();
-            t.GetComponent<Image>().DOFade(0.0f, 0.4f);
-            t.DOScale(Vector3.one, 0.4f);
-            seq.Append(t.DOMove(tool.currentCollider.transform.position, 0.4f));
+            target.GetComponent<Image>().DOFade(0.0f, 0.4f);
+            target.DOScale(Vector3.one, 0.4f);
+            seq.Append(target.DOMove(tool.currentCollider.transform.position, 0.4f));
             seq.AppendCallback(() =>
             {
                 AudioManager.Instance.PlaySoundEffect("Common/drink_pick");
@@ -274,10 +274,10 @@ namespace JALTARIO
 
                 // The first drop also puts pizza 1 on the table. Later drops leave the pizza
                 // unchanged here.
-                if (m_Tool4IsFristSet)
+                if (m_Tool4IsFirstSet)
                 {
                     ChangePizza(1);
-                    m_Tool4IsFristSet = false;
+                    m_Tool4IsFirstSet = false;
                 }
 
                 tool.drager.BackPosition();
@@ -290,8 +290,8 @@ namespace JALTARIO
         private void OnTool4Back(UGUIDrag drager)
         {
             drager.OnTweenOverAction -= OnTool4Back;
-            Transform t = drager.dragTarget;
-            t.GetComponent<Image>().DOFade(1.0f, 0.1f);
+            Transform target = drager.dragTarget;
+            target.GetComponent<Image>().DOFade(1.0f, 0.1f);
         }
 
         public void OnTool4Complete(Transform coffeeRoot)
@@ -321,12 +321,12 @@ namespace JALTARIO
             tool.enabled = false;
             tool.SetDragEnable(false);
             tool.HideDraggingTip();
-            Transform t = tool.drager.dragTarget;
+            Transform target = tool.drager.dragTarget;
 
             Sequence seq = DOTween.Sequence();
-            t.GetComponent<Image>().DOFade(0.0f, 0.4f);
-            t.DOScale(Vector3.one, 0.4f);
-            seq.Append(t.DOMove(tool.currentCollider.transform.position, 0.4f));
+            target.GetComponent<Image>().DOFade(0.0f, 0.4f);
+            target.DOScale(Vector3.one, 0.4f);
+            seq.Append(target.DOMove(tool.currentCollider.transform.position, 0.4f));
             seq.AppendCallback(() =>
             {
                 
@@ -346,8 +346,8 @@ namespace JALTARIO
 
         private void OnTool5Back(UGUIDrag drager)
         {
-            Transform t = drager.dragTarget;
-            t.GetComponent<Image>().DOFade(1.0f, 0.1f);
+            Transform target = drager.dragTarget;
+            target.GetComponent<Image>().DOFade(1.0f, 0.1f);
             drager.OnTweenOverAction -= OnTool5Back;
             BlockLayer.Remove();
         }
@@ -382,9 +382,9 @@ namespace JALTARIO
 
         private void OnTool6Back(UGUIDrag drager)
         {
-            Transform t = drager.dragTarget;
+            Transform target = drager.dragTarget;
 
-            t.GetComponent<Image>().DOFade(1.0f, 0.1f);
+            target.GetComponent<Image>().DOFade(1.0f, 0.1f);
             drager.OnTweenOverAction -= OnTool6Back;
             DiningRoomPageManager.Instance.uiController.ShowTool(2, 6);
             BlockLayer.Remove();
@@ -620,7 +620,7 @@ namespace JALTARIO
         {
             tool.enabled = false;
             tool.m_drag.enabled = false;
-            Transform t = tool.m_drag.dragTarget;
+            Transform target = tool.m_drag.dragTarget;
 
             Sequence seq = DOTween.Sequence();
             if(tool.name == "Cupcake")
@@ -629,18 +629,18 @@ namespace JALTARIO
                 // whatever scale it has.
                 if (!m_EndStepFinish[2])
                 {
-                    t.DOScale(Vector3.one * 0.4f, 0.3f);
+                    target.DOScale(Vector3.one * 0.4f, 0.3f);
                 }
             }
             else if(tool.name == "Pizza")
             {
-                t.DOScale(Vector3.one * 0.7f, 0.3f);
+                target.DOScale(Vector3.one * 0.7f, 0.3f);
             }
             else
             {
-                t.DOScale(Vector3.one * 0.4f, 0.3f);
+                target.DOScale(Vector3.one * 0.4f, 0.3f);
             }
-            seq.Append(t.DOMove(tool.cols[0].transform.position, 0.4f));
+            seq.Append(target.DOMove(tool.cols[0].transform.position, 0.4f));
             seq.AppendCallback(() =>
             {
                 // Once reparented under the target collider's object, the food follows that
