@@ -98,8 +98,8 @@ namespace JALTARIO
             bar.DOAnchorPosX(0, 1f).SetDelay(0.1f).SetEase(Ease.OutBack);
             m_CurrentToolToggleGroup = bar.GetComponent<ToggleGroup>();
             // Includes inactive children, so every deco collider is switched back on.
-            Collider2D[] colors = m_DecoContainer.GetComponentsInChildren<Collider2D>(true);
-            foreach (var item in colors)
+            Collider2D[] colliders = m_DecoContainer.GetComponentsInChildren<Collider2D>(true);
+            foreach (var item in colliders)
             {
                 item.enabled = true;
             }
@@ -117,10 +117,10 @@ namespace JALTARIO
             {
                 // Only the first child is parked. It is moved off-screen under this popup and
                 // deactivated, so it can be shown again later.
-                RectTransform tt = secondContent.GetChild(0) as RectTransform;
-                tt.SetParent(transform);
-                tt.anchoredPosition = new Vector2(2000, 2000);
-                tt.gameObject.SetActive(false);
+                RectTransform bar = secondContent.GetChild(0) as RectTransform;
+                bar.SetParent(transform);
+                bar.anchoredPosition = new Vector2(2000, 2000);
+                bar.gameObject.SetActive(false);
             }
         }
 
@@ -237,21 +237,21 @@ namespace JALTARIO
                 drager.OnEndDragAction += (obj) =>
                 {
                     obj.transform.localScale = Vector3.one;
-                    Collider2D[] cc = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("DropLayer"));
-                    if (cc == null || cc.Length == 0)
+                    Collider2D[] drops = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("DropLayer"));
+                    if (drops == null || drops.Length == 0)
                     {
-                        Transform temp = obj.transform;
+                        Transform sticker = obj.transform;
                         Destroy(obj);
-                        temp.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack).OnComplete(() =>
+                        sticker.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack).OnComplete(() =>
                         {
-                            Destroy(temp.gameObject);
+                            Destroy(sticker.gameObject);
                         });
                     }
                 };
                 drager.OnDragAction += (obj) =>
                 {
-                    Collider2D[] cc = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("DropLayer"));
-                    if (cc == null || cc.Length == 0)
+                    Collider2D[] drops = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("DropLayer"));
+                    if (drops == null || drops.Length == 0)
                     {
                         float scaleValue = Mathf.Sin(Time.frameCount) * 0.1f;
                         drager.transform.localScale = Vector3.one + new Vector3(scaleValue, scaleValue, 0);
@@ -286,15 +286,15 @@ namespace JALTARIO
 
             // Child 0 must be the top-left corner and child 1 the bottom-right. Example: screen
             // points (100, 500) and (400, 200) give x 100, y 200, 300 by 300.
-            Vector3 p1 = m_Rect.GetChild(0).position;
-            Vector3 p2 = m_Rect.GetChild(1).position;
+            Vector3 topLeft = m_Rect.GetChild(0).position;
+            Vector3 bottomRight = m_Rect.GetChild(1).position;
             Rect areaRect = new Rect();
-            p1 = Camera.main.WorldToScreenPoint(p1);
-            p2 = Camera.main.WorldToScreenPoint(p2);
-            areaRect.x = p1.x;
-            areaRect.y = p2.y;
-            areaRect.width = p2.x - p1.x;
-            areaRect.height = p1.y - p2.y;
+            topLeft = Camera.main.WorldToScreenPoint(topLeft);
+            bottomRight = Camera.main.WorldToScreenPoint(bottomRight);
+            areaRect.x = topLeft.x;
+            areaRect.y = bottomRight.y;
+            areaRect.width = bottomRight.x - topLeft.x;
+            areaRect.height = topLeft.y - bottomRight.y;
 
             m_ScreenShotCamera.gameObject.SetActive(true);
             m_ScreenShotCamera.targetTexture = rt;
