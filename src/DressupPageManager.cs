@@ -55,14 +55,14 @@ namespace JALTARIO
             ModuleManager.Instance.EnterModule("comb1.0_noncore_photo", false);
 
             string[] introContent = new string[] { "Day 4\n\nFirst time at the cover shoot! I am beyond excited!", "JALTARIO/Level_Dressup/o25", "4" };
-            IntroPopup intor = IntroPopup.CreateIntro(introContent);
+            IntroPopup intro = IntroPopup.CreateIntro(introContent);
 
             // The intro starts only after the scene-lock callback, and the story only after the
             // intro popup closes.
             ShowSceneLock(UnlockManager.LEVEL_NAME_LIST[UnlockManager.LEVEL_4], () => {
 
-                intor.StartIntro();
-                intor.onCloseEvent.AddListener(() =>
+                intro.StartIntro();
+                intro.onCloseEvent.AddListener(() =>
                 {
                     storyViewController.StartBeginStory();
                 });

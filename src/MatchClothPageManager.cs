@@ -57,14 +57,14 @@ namespace JALTARIO
             ModuleManager.Instance.EnterModule("comb1.0_minigame_match");
 
             string[] introInfo = new string[3] { "Day 2\n\nIt's my first fashion meeting, I hope my work will impress my boss!", "JALTARIO/" + "Level_MatchCloth/o13", "4.8" };
-            IntroPopup intor = IntroPopup.CreateIntro(introInfo);
+            IntroPopup intro = IntroPopup.CreateIntro(introInfo);
 
             // The intro starts only after the scene-lock callback, and the start story only after
             // the intro closes.
             ShowSceneLock(UnlockManager.LEVEL_NAME_LIST[UnlockManager.LEVEL_2], delegate ()
             {
-                intor.StartIntro();
-                intor.onCloseEvent.AddListener(delegate ()
+                intro.StartIntro();
+                intro.onCloseEvent.AddListener(delegate ()
                 {
                     StartCoroutine(StartStartStory());
                 });
