@@ -20,7 +20,7 @@ namespace JALTARIO
 		Transform m_TopFlash;
 		Transform m_TopParts;
 		Transform m_Parts;
-		Transform m_BottomPosints;
+		Transform m_BottomPoints;
 
 		Action<int> m_OnSuccess;
 		Action m_OnFail;
@@ -79,7 +79,7 @@ namespace JALTARIO
 			AudioManager.Instance.PlaySoundEffect ("Common/GlassCrackCrunch1", 1f, 0f, true);
 			for (int i = 0; i < m_Parts.childCount; i++) {
 				Transform child = m_Parts.GetChild (i);
-				Transform point = m_BottomPosints.Find (child.name);
+				Transform point = m_BottomPoints.Find (child.name);
 				// Every child of Parts needs a same-named child in BottomPart, or point is null
 				// here. Dragging stays off until the 2-second scatter ends.
 				child.DOLocalMove (point.localPosition, 2).SetEase (Ease.InOutQuart);
@@ -115,7 +115,7 @@ namespace JALTARIO
 
 			m_SelectedStyleRoot = root;
 			m_Parts = root.Find ("Parts");
-			m_BottomPosints = root.Find ("BottomPart");
+			m_BottomPoints = root.Find ("BottomPart");
 			m_TopParts = root.Find ("TopPartPoints");
 			m_Unbroken = root.Find ("Top");
 			m_TopFlash = root.Find ("Top_Flash");
@@ -127,7 +127,7 @@ namespace JALTARIO
 			m_LoadCount=partCount+1;
 
 			// The total is the BottomPart child count, not partCount.
-			m_Progress.text = "0/" + m_BottomPosints.childCount;
+			m_Progress.text = "0/" + m_BottomPoints.childCount;
 
 			string path="Level_Bakery/Puzzle4Popup/";
 			StartCoroutine(LoadSpriteAndReplace(path + "cup" + index + ".png" ,m_Unbroken.GetComponent<Image>() ,LoadCallback));
@@ -172,8 +172,8 @@ namespace JALTARIO
 				int index= int.Parse( tool.drager.dragTarget.name.Substring(4))-1;
 				tool.drager.dragTarget.SetSiblingIndex(index);
 				m_Count++;
-				m_Progress.text=m_Count+"/"+m_BottomPosints.childCount;
-				if(m_Count==m_BottomPosints.childCount){
+				m_Progress.text=m_Count+"/"+m_BottomPoints.childCount;
+				if(m_Count==m_BottomPoints.childCount){
 					m_TopFlash.gameObject.SetActive(true);
 					BlockLayer.Show ("BlockLayer2");
 					StartCoroutine(Complete());

@@ -17,7 +17,7 @@ namespace JALTARIO
         Transform m_TopFlash;
         Transform m_TopParts;
         Transform m_Parts;
-        Transform m_BottomPosints;
+        Transform m_BottomPoints;
         Transform m_Glue;
         Transform m_Sauce;
 
@@ -87,7 +87,7 @@ namespace JALTARIO
                 Transform part = m_Parts.GetChild(i);
                 // Each part flies to the BottomPart child with the same name, so a part without a
                 // matching point breaks the intro.
-                Transform point = m_BottomPosints.Find(part.name);
+                Transform point = m_BottomPoints.Find(part.name);
                 part.DOLocalMove(point.localPosition, 2f).SetEase(Ease.InOutQuart);
                 part.DOScale(point.localScale, 2f);
                 part.DOLocalRotate(point.localEulerAngles, 2f, RotateMode.FastBeyond360);
@@ -118,7 +118,7 @@ namespace JALTARIO
             
             m_SelectedStyleRoot = container;
             m_Parts = container.Find("Parts");
-            m_BottomPosints = container.Find("BottomPart");
+            m_BottomPoints = container.Find("BottomPart");
             m_TopParts = container.Find("TopPartPoints");
             m_Unbroken = container.Find("Top");
             m_TopFlash = container.Find("Top_Flash");
@@ -129,7 +129,7 @@ namespace JALTARIO
             // Parts must contain children named Part1 to Part4, because each one gets its sprite
             // from "<index>.png".
             int partCount = 4;
-            m_Progress.text = "0/" + m_BottomPosints.childCount;
+            m_Progress.text = "0/" + m_BottomPoints.childCount;
             string path = "Level_Cure/RepairShoewPopup/";
             for (int i = 1; i <= partCount; i++)
             {
@@ -162,10 +162,10 @@ namespace JALTARIO
                 int index = int.Parse(tool.drager.dragTarget.name.Substring(4)) - 1;
                 tool.drager.dragTarget.SetSiblingIndex(index);
                 m_Count++;
-                m_Progress.text = m_Count + "/" + m_BottomPosints.childCount;
+                m_Progress.text = m_Count + "/" + m_BottomPoints.childCount;
                 // The total is the number of BottomPart slots, not partCount. The glue appears
                 // only when every slot has been filled.
-                if (m_Count == m_BottomPosints.childCount)
+                if (m_Count == m_BottomPoints.childCount)
                 {
                     m_TopFlash.gameObject.SetActive(true);
                     ShowGlue();
