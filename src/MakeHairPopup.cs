@@ -140,20 +140,20 @@ namespace JALTARIO
                 m_StepList[index - 1].gameObject.SetActive(false);
             }
 
-            Vector2 starPos = Vector2.zero;
+            Vector2 startPos = Vector2.zero;
             Vector2 endPos = Vector2.zero;
             switch (index)
             {
                 case 0:
-                    starPos = new Vector2(149f, 294f);
+                    startPos = new Vector2(149f, 294f);
                     endPos = new Vector2(-10f, -125f);
                     break;
                 case 1:
-                    starPos = new Vector2(17f, -79f);
+                    startPos = new Vector2(17f, -79f);
                     endPos = new Vector2(-12f, 69f);
                     break;
                 case 2:
-                    starPos = new Vector2(-160f, -43f);
+                    startPos = new Vector2(-160f, -43f);
                     endPos = new Vector2(5f, -70f);
                     break;
             }
@@ -161,16 +161,16 @@ namespace JALTARIO
             // Step 3 has no hint; its positions stay at zero and are not used.
             if (index != 3)
             {
-                ShowTips(starPos, endPos);
+                ShowTips(startPos, endPos);
             }
         }
 
-        public void ShowTips(Vector2 starPos, Vector2 endPos)
+        public void ShowTips(Vector2 startPos, Vector2 endPos)
         {
             if (handTip)
             {
                 handTip.gameObject.SetActive(true);
-                handTip.anchoredPosition = starPos;
+                handTip.anchoredPosition = startPos;
                 // Jumps to the start, then loops to the end every 2 s until HideTips kills it.
                 handTip.DOAnchorPos(endPos, 2f).SetLoops(-1, LoopType.Restart);
             }

@@ -209,12 +209,12 @@ namespace JALTARIO
             BlockLayer.Remove();
         }
 
-		public void ShowTips(Vector2 starPos,Vector2 endPos)
+		public void ShowTips(Vector2 startPos,Vector2 endPos)
         {
             if (handTip)
             {
                 handTip.gameObject.SetActive(true);
-                handTip.anchoredPosition = starPos;
+                handTip.anchoredPosition = startPos;
                 // Loops every 2 s until HideTips kills the tweens on handTip.
                 handTip.DOAnchorPos(endPos, 2).SetLoops(-1, LoopType.Restart);
             }

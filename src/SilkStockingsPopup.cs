@@ -153,12 +153,12 @@ namespace JALTARIO
             });
         }
 
-        public void ShowTips(Vector2 starPos, Vector2 endPos)
+        public void ShowTips(Vector2 startPos, Vector2 endPos)
         {
             if (handTip)
             {
                 handTip.gameObject.SetActive(true);
-                handTip.anchoredPosition = starPos;
+                handTip.anchoredPosition = startPos;
                 // SetLoops(-1) repeats the slide forever. Only HideTips stops it, through DOKill.
                 handTip.DOAnchorPos(endPos, 2f).SetLoops(-1);
             }
